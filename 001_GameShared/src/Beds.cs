@@ -25,10 +25,10 @@ public static class Beds
     /// </summary>
     public static string CleanName(string typed)
     {
-        // Styling is stripped first. Line breaks and angle brackets then become spaces, so a name
-        // stays on one line and no bracketed tag survives. A null name is treated as empty and
-        // ends as Unnamed.
-        string s = Styled.Strip(typed ?? "").Replace('\n', ' ').Replace('\r', ' ').Replace('<', ' ').Replace('>', ' ').Trim();
+        // Line breaks become spaces before the styling is stripped, which would drop them, and
+        // angle brackets after it, so a name stays on one line and no bracketed tag survives. A
+        // null name is treated as empty and ends as Unnamed.
+        string s = Styled.Strip((typed ?? "").Replace('\n', ' ').Replace('\r', ' ')).Replace('<', ' ').Replace('>', ' ').Trim();
         // Trimmed again after the cut, because a cut that lands just after a space would leave a
         // trailing space. The stored name can therefore be shorter than NameLength.
         if (s.Length > NameLength) s = s[..NameLength].Trim();
@@ -55,7 +55,7 @@ public static class Beds
     public static List<ItemBox> Model()
     {
         const uint wood = 0x8A5E38, blanket = 0xE8E0CC, pillow = 0xF6F1E4;
-        const Material R = Material.Rough, Sf = Material.Soft;
+        const int R = ItemBox.Timber, Sf = ItemBox.Cloth;
         return new()
         {
             B(0, -0.06f, 0.14f, 0.2f, 0.035f, 0.36f, wood, (int)R),        // support slats

@@ -149,6 +149,21 @@ public static partial class Central
     /// </summary>
     public static Task<ServerReg> Beat(string api, string key, int online, int port)
         => Beat(api, key, new ServerBeat { Online = online, Port = port });
+
+    // A registered server's heartbeat, signed with its key; the answer is what the central server now records.
+    public static async Task<ServerReg> Beat(string api, string key, ServerBeat beat)
+    {
+        try
+        {
+            var reply = await Link.Send(api, HttpMethod.Post, "/api/servers/beat", key,
+                JsonSerializer.Serialize(beat, Wire.Json), 20);
+            return reply.Json<ServerReg>() ?? new ServerReg { Error = $"The heartbeat was refused ({reply.Status})." };
+        }
+        catch (Exception e) when (e is HttpRequestException or OperationCanceledException)
+        {
+            return new ServerReg { Error = "Can't reach " + Display(api) + ". Check the connection and try again." };
+        }
+    }
 }
 
 // What a central server records about one game server.

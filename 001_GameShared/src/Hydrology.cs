@@ -145,7 +145,7 @@ public static class Waterworks
     /// </summary>
     public static float PipeFlow(Piece p) => p == Piece.GlassPipe ? GlassPipeFlow : WoodPipeFlow;
     public static int WireCarries(Piece p) => p == Piece.HeavyWire ? HeavyWireLimit : WireLimit;
-    public static bool IsPipe(Piece p) => p == Piece.WoodPipe || p == Piece.GlassPipe;
+    public static bool IsPipe(Piece p) => p == Piece.Pipe || p == Piece.GlassPipe;
     public static bool IsWire(Piece p) => p == Piece.Wire || p == Piece.HeavyWire;
 
     /// <summary>The pieces a pipe connects to.</summary>
@@ -173,7 +173,7 @@ public static class Waterworks
     public static int Draws(Piece p) => p switch
     {
         Piece.ElectricPump => PumpPower,
-        Piece.Smelter => Defs.SmelterPower,
+        Piece.Smelter => Living.SmelterPower,
         _ => 0,
     };
 

@@ -493,7 +493,7 @@ public static class Items
                 i.Acts = "pour";
                 i.Stack = 8;
             }),
-        Make("berries", "Berries", ItemType.Food, "Eat to keep hunger away", ItemModels.Berries()).With(i => i.Food = Defs.BerryFood),
+        Make("berries", "Berries", ItemType.Food, "Eat to keep hunger away", ItemModels.Berries()).With(i => i.Food = Living.BerryFood),
         Make("meat", "Raw Meat", ItemType.Food, "From animals. Better roasted", ItemModels.Meat(false)).With(i =>
         {
             i.Food = 16f;

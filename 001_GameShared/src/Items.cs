@@ -126,7 +126,7 @@ public sealed class ItemInfo
     /// </summary>
     public ItemType Type => (ItemType)Math.Clamp(Kind, 0, 5);
     [JsonIgnore]
-    public int Piece => Kind == 5 ? Build is > 0 and <= Defs.Pieces.Length ? Build - 1 : -1 : -1;
+    public int Piece => Kind == 5 ? Build > 0 && Build <= Defs.Pieces.Length ? Build - 1 : -1 : -1;
     /// <summary>
     /// Slot is clamped to 0..3 in the same way.
     /// </summary>

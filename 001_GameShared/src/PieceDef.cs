@@ -5,7 +5,7 @@ namespace Game.Shared;
 /// <summary>
 /// Opens is a subset of Edge, Swings is Opens without Roller, and Ramp is Turns without Triangle.
 /// Fixture depends on the order of PieceShape's members: it takes every shape from Pipe onward
-/// except the five listed, so moving a member across Pipe changes it.
+/// except the two listed, so moving a member across Pipe changes it.
 /// </summary>
 public sealed record PieceDef(
     string Id, string Name, PieceShape Shape,
@@ -26,12 +26,11 @@ public sealed record PieceDef(
     public bool Swings => Opens && Shape != PieceShape.Roller;
 
     // Ramps and stairs turn to meet the surface you aim at.
-    public bool Turns => Shape is PieceShape.RampFlat or PieceShape.RampCurve or PieceShape.RampSteep or PieceShape.Stairs
-        or PieceShape.Triangle or PieceShape.Beam or PieceShape.Brace;
+    public bool Turns => Shape is PieceShape.Slope or PieceShape.LowSlope or PieceShape.Stairs
+        or PieceShape.Triangle;
 
     // The pieces that turn, less the roof triangle.
-    public bool Ramp => Shape is PieceShape.RampFlat or PieceShape.RampCurve or PieceShape.RampSteep or PieceShape.Stairs
-        or PieceShape.Beam or PieceShape.Brace;
+    public bool Ramp => Shape is PieceShape.Slope or PieceShape.LowSlope or PieceShape.Stairs;
 
     // Things that turn to face the player placing them.
     public bool Faces => Shape is PieceShape.Sign or PieceShape.Furnace or PieceShape.Smelter
@@ -39,9 +38,8 @@ public sealed record PieceDef(
 
     // Fittings: they sit where set and stand free of the grid.
     public bool Fixture => Shape >= PieceShape.Pipe && Shape is not (
-        PieceShape.Beam or PieceShape.Brace or PieceShape.Level
-        or PieceShape.Roller or PieceShape.Foundation);
+        PieceShape.Roller or PieceShape.Foundation);
 
     // Long thin runners: wire between equipment, a pipe between valves.
-    public bool Span => Shape is PieceShape.Wire or PieceShape.Cable or PieceShape.Pipe;
+    public bool Span => Shape is PieceShape.Wire or PieceShape.Pipe;
 }

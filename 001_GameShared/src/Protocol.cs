@@ -123,7 +123,7 @@ public sealed class NetMsg
     public string? Tag {get;set;}
     public uint Color {get;set;}
     public List<string>? Cmds {get;set;}
-    public List<CmdInfo>? More {get;set;}
+    public List<CommandDef>? More {get;set;}
     public Dictionary<string, int>? Tasks {get;set;}
     public Dictionary<string, int>? Tiers {get;set;}
     public List<string>? Abilities {get;set;}
@@ -262,4 +262,95 @@ public sealed class RecipeInfo
         r.Parts = Parts is null ? null : new Dictionary<string, int>(Parts);
         return r;
     }
+}
+
+public sealed class PlayerInfo { }
+
+public sealed class PlayerSnap
+{
+    public int A {get;set;}
+    public float H {get;set;}
+}
+
+public sealed class StructInfo
+{
+    public float Dmg {get;set;}
+    public float Rm {get;set;}
+    public float Hit {get;set;}
+    public float Fill {get;set;}
+    public float Flow {get;set;}
+    public int Stage {get;set;}
+    public int Mat {get;set;}
+    public int Style {get;set;}
+    public int Tier {get;set;}
+    public int TierTo {get;set;}
+    public float TierLeft {get;set;}
+    public float TierSecs {get;set;}
+}
+
+public sealed class BoxInfo
+{
+    public int Cap {get;set;}
+    public int Pieces {get;set;}
+    public float WoodDay {get;set;}
+    public float Hours {get;set;}
+    public int Tier {get;set;}
+    public int TierTo {get;set;}
+    public float TierLeft {get;set;}
+    public float TierSecs {get;set;}
+    public float UpSecs {get;set;}
+    public int UpLevel {get;set;}
+    public float Prog {get;set;}
+    public float ProgMax {get;set;}
+    public float Burn {get;set;}
+    public float BurnMax {get;set;}
+    public int Power {get;set;}
+}
+
+public sealed class FxInfo
+{
+    public float X {get;set;}
+    public float Y {get;set;}
+    public float Z {get;set;}
+    public float Size {get;set;}
+    public float Life {get;set;}
+    public float Speed {get;set;}
+    public float Gravity {get;set;}
+    public float Ox {get;set;}
+    public float Oy {get;set;}
+    public float Oz {get;set;}
+    public float Vx {get;set;}
+    public float Vy {get;set;}
+    public float Vz {get;set;}
+    public int Shape {get;set;}
+    public float Grow {get;set;}
+    public float Drag {get;set;}
+    public float Spin {get;set;}
+    public float Bounce {get;set;}
+    public float Wind {get;set;}
+    public float Fade {get;set;}
+}
+
+public sealed class RegionInfo { }
+
+public sealed class DropInfo
+{
+    public float Lie {get;set;}
+    public float Tip {get;set;}
+}
+
+public sealed class BedInfo
+{
+    public float Wait {get;set;}
+}
+
+public sealed class SlotInfo
+{
+    public int I {get;set;}
+    public int N {get;set;}
+}
+
+public sealed class BeltLoad
+{
+    public float At {get;set;}
 }

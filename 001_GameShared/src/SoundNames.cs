@@ -94,7 +94,7 @@ public static class SoundNames
     /// </summary>
     public static string Material(int piece) =>
         (uint)piece >= (uint)Defs.Pieces.Length ? "wood"
-        : (Piece)piece is Piece.MetalWall or Piece.MetalDoor or Piece.MetalGate or Piece.MetalWindow or Piece.MetalWorkbench ? "metal"
+        : (Piece)piece is Piece.MetalWorkbench ? "metal"
         : Defs.Pieces[piece].StoneLook || (Piece)piece is Piece.Campfire or Piece.Furnace ? "stone"
         : "wood";
 }

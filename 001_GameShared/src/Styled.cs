@@ -229,9 +229,9 @@ public static class Styled
         if (string.IsNullOrEmpty(text) || !Any(text)) return text ?? "";
 
         var sb = new System.Text.StringBuilder();
-        // For each tag open, whether its marker was put out: an effect that moves was dropped,
-        // so closing it must not show either.
-        var showns = new List<bool>();
+        // For each tag open, its name and whether its marker was put out: an effect that moves
+        // was dropped, so closing it must not show either.
+        var showns = new List<(string tag, bool shown)>();
         // inside is true between an opening and a closing frames tag. others is true once the
         // first bar of that group is passed; from then on everything but tags is dropped until
         // frames closes.
@@ -255,20 +255,23 @@ public static class Styled
                 if (others) continue;
                 if (closes)
                 {
+                    // As in Parse, a close tag ends the latest tag of its name, or the latest tag
+                    // when it has none, and every tag opened after it.
+                    int at = tag.Length == 0 ? showns.Count - 1 : showns.FindLastIndex(s => s.tag == tag);
                     // A close tag without a name only shows if its opening tag put a marker out.
                     if (tag.Length == 0)
                     {
-                        if (showns.Count > 0) { bool shown = showns[showns.Count - 1]; showns.RemoveAt(showns.Count - 1);
-                            if (shown) sb.Append("</>"); }
+                        if (at >= 0 && showns[at].shown) sb.Append("</>");
                     }
                     else if (!EffectName(tag))
                         sb.Append("</").Append(tag == "flow" ? "gradient" : tag).Append('>');
+                    if (at >= 0) showns.RemoveRange(at, showns.Count - at);
                     continue;
                 }
                 // reset closes every open tag, so the stack of markers shown is emptied with it.
                 if (tag == "reset") { showns.Clear(); sb.Append("<reset>"); continue; }
-                if (EffectName(tag)) { showns.Add(false); continue; }
-                showns.Add(true);
+                if (EffectName(tag)) { showns.Add((tag, false)); continue; }
+                showns.Add((tag, true));
                 // A moving gradient becomes a still one with the same two colours.
                 if (tag == "flow") sb.Append("<gradient:").Append(arg).Append('>');
                 else sb.Append(text, i - tagLength + 1, tagLength);
@@ -333,9 +336,10 @@ public static class Styled
             for (int i = open.Count - 1; i >= index; i--)
             {
                 if (open[i].tag is not ("gradient" or "flow")) continue;
-                // The gradient in force takes its width from the position reached: opened at 3 and
-                // closed at 10, its Length is 7.
-                if (style.Gradient is { } was && !ReferenceEquals(was, open[i].style.Gradient))
+                // The gradient this tag opened, in force just after it, takes its width from the
+                // position reached: opened at 3 and closed at 10, its Length is 7.
+                var was = i + 1 < open.Count ? open[i + 1].style.Gradient : style.Gradient;
+                if (was is not null && !ReferenceEquals(was, open[i].style.Gradient))
                     was.Length = shown - was.Start;
             }
             // Everything from index on is removed, so a named close also ends every tag opened

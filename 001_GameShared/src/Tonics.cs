@@ -217,7 +217,7 @@ public static class Tonics
     /// throws.
     /// </summary>
     static ItemInfo Thing(string id, string name, string blurb, params ItemBox[] boxes) =>
-        new() { Id = id, Name = name, Kind = Core.ItemKind.Thing, Blurb = blurb,
+        new() { Id = id, Name = name, Kind = (int)ItemType.Material, Blurb = blurb,
             Boxes = boxes.ToList(), Color = boxes[0].C };
 
     /// <summary>
@@ -240,10 +240,10 @@ public static class Tonics
     static ItemInfo[] Build()
     {
         var list = new List<ItemInfo>();
-        list.Add(new ItemInfo { Id = Flask, Name = "Flask", Kind = Core.ItemKind.Tool,
+        list.Add(new ItemInfo { Id = Flask, Name = "Flask", Kind = (int)ItemType.Tool,
             Blurb = "Right-click at water to fill it. Tonics are brewed in it",
             Acts = "fill", Boxes = FlaskModel(0, false, false), Color = Glass, Stack = FlaskStack });
-        list.Add(new ItemInfo { Id = Water, Name = "Water Flask", Kind = Core.ItemKind.Tool,
+        list.Add(new ItemInfo { Id = Water, Name = "Water Flask", Kind = (int)ItemType.Tool,
             Blurb = "Put it in a still with one thing more", Boxes = FlaskModel(0x4FA3D8, true, false),
             Color = 0x4FA3D8, Stack = FlaskStack });
 
@@ -299,13 +299,13 @@ public static class Tonics
                 string looks = (better ? (k.Strong ? "Strong " : "Long ") : "") + e.Name;
                 // The duration is formatted with Clock, so a 720 s Long Hearth reads "for 12 min".
                 string taste = e.Blurb + (n > 1 ? ", more so" : "") + ", for " + Effects.Clock(seconds);
-                list.Add(new ItemInfo { Id = TonicId(k.Effect, better), Name = looks + " Tonic", Kind = Core.ItemKind.Tool,
+                list.Add(new ItemInfo { Id = TonicId(k.Effect, better), Name = looks + " Tonic", Kind = (int)ItemType.Tool,
                     Blurb = taste + ". Right-click to drink", Effect = k.Effect, EffectSecs = seconds, EffectLevel = n,
                     Leaves = Flask, Stack = TonicStack, Boxes = FlaskModel(e.Color, true, false), Color = e.Color });
                 // With BurstShare 0.75, a 30 s Renew gives 22.5, which MathF.Round's default
                 // to-even rule makes 22. Likewise, 20 s gives 15 and 15 s gives 11.
                 float third = MathF.Round(seconds * Effects.BurstShare);
-                list.Add(new ItemInfo { Id = BurstId(k.Effect, better), Name = looks + " Burst", Kind = Core.ItemKind.Tool,
+                list.Add(new ItemInfo { Id = BurstId(k.Effect, better), Name = looks + " Burst", Kind = (int)ItemType.Tool,
                     Blurb = $"Throw it: everybody within {Effects.SplashRadius:0} m gets {e.Name}{(n > 1 ? " " + Effects.Roman(n) : "")} for up to {Effects.Clock(third)}",
                     Effect = k.Effect, EffectSecs = third, EffectLevel = n, Bursts = true, Stack = TonicStack,
                     Thrown = BurstThrown, Boxes = FlaskModel(e.Color, true, true), Color = e.Color });

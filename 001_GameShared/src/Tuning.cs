@@ -73,3 +73,15 @@ public static class Moves
   /// <summary>Seconds between spawn boosts — one a minute.</summary>
   public static double SpawnCooldown = 60;
 }
+
+/// <summary>
+/// What placing a piece decides about it.
+/// </summary>
+[Tunable("placing", "Placing pieces")]
+public static class Placing
+{
+  /// <summary>A foundation's share of its tier's hit points (0.5 is half a wall's).</summary>
+  public static float FoundationHp = 0.5f;
+
+  public static bool IsFoundation(Piece p) => p is Piece.Foundation or Piece.StoneFoundation;
+}

@@ -96,7 +96,7 @@ public sealed class Api(string baseUrl)
         {
             // Both 200 and 404 bodies are parsed. Any other status, a timeout or an unreadable
             // body gives null, so the caller falls back.
-            var reply = await Link.Send(BaseUrl, HttpMethod.Get, $"/api/servers/{Uri.EscapeDataString(serverId)}", timeoutSeconds: 8);
+            var reply = await Link.Send(BaseUrl, HttpMethod.Get, $"/api/servers/{Uri.EscapeDataString(serverId)}", null, null, 8);
             return reply.Status is 200 or 404 ? reply.Json<ServerReg>() : null;
         }
         catch (Exception) { return null; }

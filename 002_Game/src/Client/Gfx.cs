@@ -47,11 +47,107 @@ vec3 lit(vec3 l, vec3 at, float glow) {
     return mix(l, max(l, vec3(1.08, 0.84, 0.58)), clamp(add, 0.0, 1.0) * glow * 0.9);
 }";
 
-    static void InitDetail() { }
+    // World geometry: colours arrive lit per face, u carries Dark and v how far the vertex bends in the wind (0 for
+    // anything rigid). origin is where the drawn coordinates' zero lies in the world, so wind and lamps follow the
+    // world. The fog runs on view depth between fogNear and fogFar.
+    const string DetailVs = @"#version 330
+in vec3 vertexPosition;
+in vec2 vertexTexCoord;
+in vec4 vertexColor;
+uniform mat4 mvp;
+uniform mat4 matModel;
+uniform vec3 origin;
+uniform vec2 wind;
+out vec4 fragColor;
+out vec3 fragWorld;
+out float fragDark;
+out float fragDepth;
+void main() {
+    vec3 w = (matModel * vec4(vertexPosition, 1.0)).xyz + origin;
+    vec3 p = vertexPosition + vec3(sin(wind.x * 1.7 + w.x * 0.31 + w.z * 0.17), 0.0,
+        cos(wind.x * 1.3 + w.z * 0.29 + w.x * 0.13)) * vertexTexCoord.y * wind.y;
+    fragColor = vertexColor;
+    fragWorld = (matModel * vec4(p, 1.0)).xyz + origin;
+    fragDark = vertexTexCoord.x;
+    gl_Position = mvp * vec4(p, 1.0);
+    fragDepth = gl_Position.w;
+}";
 
-    static void BindDetail() { }
+    // Dark dims the daylight (1 = none left) and the lamps lift it back. A cave mesh fades to black instead of the
+    // fog colour; sight above 0 scales how far the fog reaches.
+    const string DetailFs = @"#version 330
+in vec4 fragColor;
+in vec3 fragWorld;
+in float fragDark;
+in float fragDepth;
+uniform vec4 colDiffuse;
+uniform vec3 fogColor;
+uniform float fogNear;
+uniform float fogFar;
+uniform vec3 light;
+uniform float caveMesh;
+uniform float sight;
+out vec4 finalColor;
+" + Lamps + @"
+void main() {
+    vec3 c = fragColor.rgb * colDiffuse.rgb * lit(light * (1.0 - fragDark), fragWorld, lampGlow);
+    float k = sight > 0.0 ? sight : 1.0;
+    float t = clamp((fragDepth - fogNear * k) / max((fogFar - fogNear) * k, 0.001), 0.0, 1.0);
+    float f = (1.0 - exp(-3.0 * t)) / (1.0 - exp(-3.0));
+    finalColor = vec4(mix(c, mix(fogColor, vec3(0.0), caveMesh), f), fragColor.a * colDiffuse.a);
+}";
 
-    static Shader InitWater() => default;
+    // The water plane: its grid is drawn at origin, two crossing swells tilt the normal, the sky is mirrored more
+    // at grazing angles and the sun glints by day. From below (eye under the surface) the normal turns down.
+    const string WaterVs = @"#version 330
+in vec3 vertexPosition;
+uniform mat4 mvp;
+uniform vec3 origin;
+out vec3 fragWorld;
+void main() {
+    fragWorld = vertexPosition + origin;
+    gl_Position = mvp * vec4(vertexPosition, 1.0);
+}";
+
+    const string WaterFs = @"#version 330
+in vec3 fragWorld;
+uniform vec3 fogColor;
+uniform float fogNear;
+uniform float fogFar;
+uniform vec3 light;
+uniform float time;
+uniform vec3 eye;
+uniform vec3 sun;
+uniform vec3 sky;
+uniform float day;
+out vec4 finalColor;
+" + Lamps + @"
+void main() {
+    vec2 p = fragWorld.xz;
+    vec3 n = normalize(vec3(-0.06 * cos(p.x * 0.8 + p.y * 0.3 + time * 1.2),
+        1.0, -0.05 * cos(p.y * 0.7 - p.x * 0.2 - time * 0.9)));
+    vec3 v = normalize(eye - fragWorld);
+    if (eye.y < fragWorld.y) n = -n;
+    float fres = pow(1.0 - max(dot(n, v), 0.0), 3.0);
+    vec3 c = mix(vec3(0.05, 0.22, 0.30) * lit(light, fragWorld, lampGlow), sky, 0.25 + 0.6 * fres);
+    c += vec3(1.0, 0.95, 0.8) * pow(max(dot(reflect(-sun, n), v), 0.0), 80.0) * day;
+    float t = clamp((distance(eye, fragWorld) - fogNear) / max(fogFar - fogNear, 0.001), 0.0, 1.0);
+    float f = (1.0 - exp(-3.0 * t)) / (1.0 - exp(-3.0));
+    finalColor = vec4(mix(c, fogColor, f), mix(0.8, 1.0, max(fres, f)));
+}";
+
+    static void InitDetail() {
+        Shader = LoadShaderFromMemory(DetailVs, DetailFs);
+    }
+
+    // The world shader is all InitDetail makes: the shared material draws with it once it compiled (raylib hands
+    // back its default shader when it did not).
+    static void BindDetail() {
+        if (Shader.Id != 0 && Shader.Id != Rlgl.GetShaderIdDefault())
+            Material.Shader = Shader;
+    }
+
+    static Shader InitWater() => LoadShaderFromMemory(WaterVs, WaterFs);
     public static void Init() {
         InitDetail();
         _locFog = GetShaderLocation(Shader, "fogColor");

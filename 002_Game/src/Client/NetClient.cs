@@ -145,24 +145,24 @@ public sealed class NetClient : IDisposable
         {
             var tcp = await Link.Open(url, ct);
             var pipe = new TcpPipe(tcp);
-            try { await Frames.Write(pipe._s, Frame.Ping, "{}"u8, ct); }   // fail now, not on the handshake's read, if the link dies
+            try { await Frames.Write(pipe._s, Frames.Play, "{}"u8, ct); }   // fail now, not on the handshake's read, if the link dies
             catch (Exception) { pipe.Dispose(); throw; }
             return pipe;
         }
 
-        public Task Send(byte[] message, CancellationToken ct) => Frames.Write(_s, Frame.Data, message, ct).AsTask();
+        public Task Send(byte[] message, CancellationToken ct) => Frames.Write(_s, Frames.Message, message, ct).AsTask();
 
         public async Task<byte[]?> Receive(CancellationToken ct)
         {
-            // Frames other than Data and Close are skipped.
+            // Frames other than Message and Close are skipped.
             while (true)
             {
                 // No single frame may exceed 16 MiB.
                 var frame = await Frames.Read(_s, 16 * 1024 * 1024, ct);
                 if (frame is null) return null;
                 // A Close frame's body is the server's reason text.
-                if (frame.Value.Kind == Frame.Close) { Reason = Encoding.UTF8.GetString(frame.Value.Body); return null; }
-                if (frame.Value.Kind == Frame.Data) return frame.Value.Body;
+                if (frame.Value.Type == Frames.Close) { Reason = Encoding.UTF8.GetString(frame.Value.Payload); return null; }
+                if (frame.Value.Type == Frames.Message) return frame.Value.Payload;
             }
         }
 

@@ -291,6 +291,8 @@ internal static class Program
             }
             psi.Environment["SURVIVAL_SESSION"] = acct.Token;
             psi.Environment["SURVIVAL_HOME"]    = Root;
+            // A downloaded file has no execute bit outside Windows.
+            if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(_updater.GameExe, File.GetUnixFileMode(_updater.GameExe) | UnixFileMode.UserExecute);
             Process.Start(psi);
             // The launcher closes once the game is started.
             _quit = true;
@@ -390,14 +392,14 @@ internal static class Program
                     LoadRecent();
 
                 // The download starts once the account has been checked.
-                if (_me is not null && _updater.Phase == Phase.Idle)
+                if (_me is not null && _updater.Phase == Phase.Waiting)
                     _updater.Start();
 
                 // The page is settled once nothing is still being checked,
                 // signed in or fetched: the update check, the sign-in, the news
                 // and every recent server have answered or been given up on.
                 var settled = _updater.Phase is not (Phase.Waiting or Phase.Checking)
-                    && (_me is null || _updater.Phase != Phase.Idle)
+                    && (_me is null || _updater.Phase != Phase.Waiting)
                     && _pending is null
                     && (Current is null || _me is not null || _noCheck is not null)
                     && (_news is not null || _newsFailed)

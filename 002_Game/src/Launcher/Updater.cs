@@ -112,7 +112,7 @@ public sealed class Updater(string server, string gameDir, Func<string> session)
             if (reply.Status == 404)
             {
                 // Nothing published yet. A finished launch is still fine to start.
-                Phase = have ? Phase.Ready : Phase.Idle;
+                Phase = have ? Phase.Ready : Phase.NoBuild;
                 Status = have ? "Ready to play." : "The game has not been published yet. Check back soon.";
                 return;
             }
