@@ -50,4 +50,71 @@ public class LauncherTests
         }
         finally { launcher.Kill(true); }
     }
+
+    /// <summary>Runs the launcher to its end (a --shot or --play run closes by itself).</summary>
+    static void RunToEnd(string home, params string[] args)
+    {
+        using var launcher = Start(home, args);
+        if (!launcher.WaitForExit(60_000)) { launcher.Kill(true); Assert.Fail("the launcher did not close"); }
+        Assert.Equal(0, launcher.ExitCode);
+    }
+
+    /// <summary>A game to publish: a program that writes down how it was started, and two files beside it.</summary>
+    static string PublishedGame()
+    {
+        var dir = TempHome();
+        File.WriteAllText(Path.Combine(dir, "Survival.exe"),
+            "#!/bin/sh\n{ echo \"$@\"; echo \"$SURVIVAL_SESSION\"; echo \"$SURVIVAL_HOME\"; } > \"$SURVIVAL_HOME/started.txt\"\n");
+        Directory.CreateDirectory(Path.Combine(dir, "data"));
+        File.WriteAllText(Path.Combine(dir, "data", "map.txt"), "hills");
+        File.WriteAllText(Path.Combine(dir, "notes.txt"), "first version");
+        return dir;
+    }
+
+    [SkippableFact]
+    public void Signing_in_downloads_the_game_and_keeps_the_account()
+    {
+        NeedRaylib();
+        var game = PublishedGame();
+        using var stand = StandInRun.Start("--user", "ann:secret", "--game", game, "--version", "1.0");
+        var home = TempHome();
+        RunToEnd(home, "--api", stand.Api, "--auto", "ann:secret", "--shot", Path.Combine(home, "shot.png"));
+        Assert.True(new FileInfo(Path.Combine(home, "shot.png")).Length > 0);
+        Assert.Equal("1.0", File.ReadAllText(Path.Combine(home, "game", "version.txt")));
+        foreach (var f in new[] { "Survival.exe", "data/map.txt", "notes.txt" })
+            Assert.Equal(File.ReadAllBytes(Path.Combine(game, f)), File.ReadAllBytes(Path.Combine(home, "game", f)));
+
+        // The next start signs in from accounts.dat, and drops what is no longer published.
+        File.Delete(Path.Combine(game, "notes.txt"));
+        RunToEnd(home, "--api", stand.Api, "--shot", Path.Combine(home, "shot.png"));
+        Assert.False(File.Exists(Path.Combine(home, "game", "notes.txt")));
+        Assert.True(File.Exists(Path.Combine(home, "game", "data", "map.txt")));
+    }
+
+    [SkippableFact]
+    public void A_wrong_password_keeps_nothing()
+    {
+        NeedRaylib();
+        using var stand = StandInRun.Start("--user", "ann:secret", "--game", PublishedGame(), "--version", "1.0");
+        var home = TempHome();
+        RunToEnd(home, "--api", stand.Api, "--auto", "ann:wrong", "--shot", Path.Combine(home, "shot.png"));
+        Assert.True(File.Exists(Path.Combine(home, "shot.png")));
+        Assert.False(File.Exists(Path.Combine(home, "accounts.dat")));
+        Assert.False(Directory.Exists(Path.Combine(home, "game")));
+    }
+
+    [SkippableFact]
+    public void Play_starts_the_game_with_the_session()
+    {
+        NeedRaylib();
+        using var stand = StandInRun.Start("--user", "ann:secret", "--game", PublishedGame(), "--version", "1.0");
+        var home = TempHome();
+        RunToEnd(home, "--api", stand.Api, "--auto", "ann:secret", "--play");
+        var started = Path.Combine(home, "started.txt");
+        for (var i = 0; i < 50 && !File.Exists(started); i++) Thread.Sleep(100);
+        var said = File.ReadAllLines(started);
+        Assert.Equal("--api " + stand.Api, said[0]);
+        Assert.False(string.IsNullOrWhiteSpace(said[1]), "no session handed on");
+        Assert.Equal(home, said[2]);
+    }
 }

@@ -124,14 +124,17 @@ out vec4 finalColor;
 " + Lamps + @"
 void main() {
     vec2 p = fragWorld.xz;
-    vec3 n = normalize(vec3(-0.06 * cos(p.x * 0.8 + p.y * 0.3 + time * 1.2),
-        1.0, -0.05 * cos(p.y * 0.7 - p.x * 0.2 - time * 0.9)));
+    float d = distance(eye, fragWorld);
+    // The swells flatten with distance, where they would shimmer finer than a pixel.
+    float a = 1.0 / (1.0 + d * 0.05);
+    vec3 n = normalize(vec3(-0.08 * a * cos(p.x * 0.8 + p.y * 0.3 + time * 1.2),
+        1.0, -0.07 * a * cos(p.y * 0.7 - p.x * 0.2 - time * 0.9)));
     vec3 v = normalize(eye - fragWorld);
     if (eye.y < fragWorld.y) n = -n;
     float fres = pow(1.0 - max(dot(n, v), 0.0), 3.0);
-    vec3 c = mix(vec3(0.05, 0.22, 0.30) * lit(light, fragWorld, lampGlow), sky, 0.25 + 0.6 * fres);
+    vec3 c = mix(vec3(0.04, 0.20, 0.30) * lit(light, fragWorld, lampGlow), sky, 0.2 + 0.6 * fres);
     c += vec3(1.0, 0.95, 0.8) * pow(max(dot(reflect(-sun, n), v), 0.0), 80.0) * day;
-    float t = clamp((distance(eye, fragWorld) - fogNear) / max(fogFar - fogNear, 0.001), 0.0, 1.0);
+    float t = clamp((d - fogNear) / max(fogFar - fogNear, 0.001), 0.0, 1.0);
     float f = (1.0 - exp(-3.0 * t)) / (1.0 - exp(-3.0));
     finalColor = vec4(mix(c, fogColor, f), mix(0.8, 1.0, max(fres, f)));
 }";

@@ -398,7 +398,7 @@ internal static class Program
                 // The page is settled once nothing is still being checked,
                 // signed in or fetched: the update check, the sign-in, the news
                 // and every recent server have answered or been given up on.
-                var settled = _updater.Phase is not (Phase.Waiting or Phase.Checking)
+                var settled = _updater.Phase is not Phase.Checking
                     && (_me is null || _updater.Phase != Phase.Waiting)
                     && _pending is null
                     && (Current is null || _me is not null || _noCheck is not null)

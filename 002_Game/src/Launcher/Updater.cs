@@ -239,6 +239,7 @@ public sealed class Updater(string server, string gameDir, Func<string> session)
         if (File.Exists(old)) { File.Delete(old); }
         File.Move(exe, old);
         File.Move(fresh, exe);
+        if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(exe, File.GetUnixFileMode(exe) | UnixFileMode.UserExecute);
         Process.Start(new ProcessStartInfo(exe) { UseShellExecute = false });
         Phase = Phase.Restarting;
         Status = "Restarting the launcher...";
