@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Numerics;
+using System.Text.Json;
 using Game.Client;
 using Game.Shared;
 using Raylib_cs;
@@ -18,7 +20,8 @@ public class GameTests
         foreach (var a in new[] { "--api", standIn.Api, "--join", standIn.Game })
             psi.ArgumentList.Add(a);
         psi.Environment["SURVIVAL_SESSION"] = new Api(standIn.Api).Login("ann", "pw").Result.Token;
-        psi.Environment["SURVIVAL_HOME"] = LauncherTests.TempHome();
+        var home = LauncherTests.TempHome();
+        psi.Environment["SURVIVAL_HOME"] = home;
         using var game = Process.Start(psi)!;
         try
         {
@@ -30,6 +33,9 @@ public class GameTests
                 online = ServerBook.Ask(standIn.Api).Result.Info?.Online ?? 0;
             }
             Assert.Equal(1, online);
+            // The joined server is in the book, stamped played, for the launcher to list.
+            var book = JsonSerializer.Deserialize<List<ServerEntry>>(File.ReadAllText(Path.Combine(home, "servers.json")), Wire.Json)!;
+            Assert.Contains(book, e => e.Address == standIn.Game && e.Played is not null);
         }
         finally { game.Kill(true); }
     }
@@ -52,6 +58,29 @@ public class GameTests
                 foreach (var name in names.Split(' '))
                     Assert.True(Raylib.GetShaderLocation(shader, name) >= 0, name);
             }
+            // Whatever the origin, a lamp lifts the shapes and the water at the same drawn place.
+            Gfx.SetOrigin(new Vector3(1000, 0, -500));
+            Gfx.SetAtmosphere(Color.Black, 120f, 300f, new Vector3(0.2f));
+            var camera = new Camera3D(new Vector3(0, 3, 0), new Vector3(0, 0, -6), Vector3.UnitY, 60f, CameraProjection.Perspective);
+            byte Red(float glow, Action draw)
+            {
+                Gfx.SetLamps(new[] { new Vector4(0, 1, -6, 4) }, glow);
+                Raylib.BeginDrawing();
+                Raylib.ClearBackground(Color.Black);
+                Raylib.BeginMode3D(camera);
+                draw();
+                Raylib.EndMode3D();
+                Rlgl.DrawRenderBatchActive();
+                var shot = Raylib.LoadImageFromScreen();
+                var red = Raylib.GetImageColor(shot, 32, 32).R;
+                Raylib.UnloadImage(shot);
+                Raylib.EndDrawing();
+                return red;
+            }
+            Action shapes = () => { Raylib.BeginShaderMode(Gfx.Shader); Gfx.BoxAA(new Vector3(-2, -1, -8), new Vector3(2, 0, -4), Color.Gray); Raylib.EndShaderMode(); };
+            Action water = () => Gfx.DrawWater(camera.Position, 0f, 0f, Gfx.Sun, Color.Black, 0f);
+            Assert.True(Red(1f, shapes) > Red(0f, shapes), "shapes");
+            Assert.True(Red(1f, water) > Red(0f, water), "water");
         }
         finally { Raylib.CloseWindow(); }
     }

@@ -48,8 +48,9 @@ vec3 lit(vec3 l, vec3 at, float glow) {
 }";
 
     // World geometry: colours arrive lit per face, u carries Dark and v how far the vertex bends in the wind (0 for
-    // anything rigid). origin is where the drawn coordinates' zero lies in the world, so wind and lamps follow the
-    // world. The fog runs on view depth between fogNear and fogFar.
+    // anything rigid). origin is where the drawn coordinates' zero lies in the world, so the wind follows the world;
+    // lamps are placed in drawn coordinates, as the water places them. The fog runs on view depth between fogNear and
+    // fogFar.
     const string DetailVs = @"#version 330
 in vec3 vertexPosition;
 in vec2 vertexTexCoord;
@@ -67,7 +68,7 @@ void main() {
     vec3 p = vertexPosition + vec3(sin(wind.x * 1.7 + w.x * 0.31 + w.z * 0.17), 0.0,
         cos(wind.x * 1.3 + w.z * 0.29 + w.x * 0.13)) * vertexTexCoord.y * wind.y;
     fragColor = vertexColor;
-    fragWorld = (matModel * vec4(p, 1.0)).xyz + origin;
+    fragWorld = (matModel * vec4(p, 1.0)).xyz;
     fragDark = vertexTexCoord.x;
     gl_Position = mvp * vec4(p, 1.0);
     fragDepth = gl_Position.w;

@@ -51,6 +51,10 @@ internal static class Program
             // The server is joined under the player's name once the session has said who that is.
             if (join is not null && net is null && me is { IsCompletedSuccessfully: true, Result.Name: { } name })
             {
+                // A server joined for the first time goes into the book, so the launcher lists it.
+                var book = ServerBook.Load();
+                ServerBook.Add(book, join);
+                ServerBook.Save(book);
                 ServerBook.Played(join);
                 net = new NetClient(join, api, name);
             }
