@@ -7,7 +7,7 @@ using Raylib_cs;
 
 namespace Game.Tests;
 
-/// <summary>The game's start and Gfx's shaders, under xvfb-run.</summary>
+/// <summary>The game's start, Gfx's shaders and Ui's keycaps, under xvfb-run.</summary>
 public class GameTests
 {
     [SkippableFact]
@@ -81,6 +81,22 @@ public class GameTests
             Action water = () => Gfx.DrawWater(camera.Position, 0f, 0f, Gfx.Sun, Color.Black, 0f);
             Assert.True(Red(1f, shapes) > Red(0f, shapes), "shapes");
             Assert.True(Red(1f, water) > Red(0f, water), "water");
+        }
+        finally { Raylib.CloseWindow(); }
+    }
+
+    [SkippableFact]
+    public void A_click_binding_is_its_key_then_a_mouse_cap()
+    {
+        LauncherTests.NeedRaylib();
+        Raylib.SetConfigFlags(ConfigFlags.HiddenWindow);
+        Raylib.InitWindow(64, 64, "ui");
+        try
+        {
+            Ui.Init();
+            // The mouse cap is 1.2 sizes wide; a key before it adds its own cap and a 0.4 gap.
+            Assert.Equal(24f, Ui.KeycapWidth("L-CLICK", 20));
+            Assert.Equal(Ui.KeycapWidth("E", 20) + 8 + 24, Ui.KeycapWidth("E L-CLICK", 20), 3);
         }
         finally { Raylib.CloseWindow(); }
     }

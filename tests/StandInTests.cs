@@ -72,6 +72,10 @@ public class StandInTests(StandInShared shared) : IClassFixture<StandInShared>
         var bob = await SignedIn("bob", "hunter2");
         Assert.Empty((await bob.Cosmetics()).Owned);
         Assert.NotNull((await bob.Cosmetics(new WearRequest { Slot = "hat", Id = "red_cap" })).Error);
+        // A server with no shop answers 404: nothing owned, and no error.
+        var noShop = await new Api(_run.Api + "/no-shop") { Token = ann.Token }.Cosmetics();
+        Assert.Null(noShop.Error);
+        Assert.Empty(noShop.Owned);
     }
 
     [Fact]

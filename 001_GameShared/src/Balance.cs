@@ -731,8 +731,8 @@ public static class Balance
         return sb.ToString();
     }
 
-    /// <summary>Its value now, or 0 if the key is not one this server has.</summary>
-    public static double Get(string key) => Slots.TryGetValue(key, out var slot) ? slot.Read() : 0;
+    /// <summary>Its value now, or 0 if the key is not one this server has. Keys are matched trimmed and lower-cased, as in Set.</summary>
+    public static double Get(string key) => key is not null && Slots.TryGetValue(key.Trim().ToLowerInvariant(), out var slot) ? slot.Read() : 0;
 
     /// <summary>Writes one value, clamped to ±1e9; a value that is not finite writes nothing.</summary>
     private static bool Put(Slot s, double value)

@@ -158,7 +158,7 @@ public static class Flora
                 R(FloraKind.Moss, 0.14f, shade: 1f, patch: 7),
             ],
             [ // undergrowth, and the flowers that belong in it all at once
-                R(FloraKind.Fern, Cliff, shade: 1f, steep: 1.2f, maxSteep: 0.22f),
+                R(FloraKind.Fern, 0.14f, shade: 1f, steep: 1.2f, maxSteep: 0.22f),
                 R(FloraKind.FlowerYellow, 0.20f, steep: 0.5f, maxSteep: 0.12f, shade: -1f, patch: 13),
                 R(FloraKind.FlowerWhite, 0.18f, steep: 0.5f, maxSteep: 0.12f, shade: -0.6f, patch: 16),
                 R(FloraKind.FlowerRed, 0.16f, steep: 0.4f, maxSteep: 0.12f, shade: -1f, patch: 21),

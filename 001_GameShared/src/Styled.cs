@@ -203,8 +203,9 @@ public static class Styled
                 i += length - 1;
                 continue;
             }
-            // Once the limit is reached, only tags are still copied.
-            if (kept >= most) continue;
+            // Once the limit is reached, only tags are still copied. An escape pair is skipped
+            // whole, so the letter it escapes is never read as a tag.
+            if (kept >= most) { if (text[i] == '\\') i++; continue; }
             // A backslash and the letter after it are copied together and count as one visible
             // letter.
             if (text[i] == '\\' && i + 1 < text.Length) { sb.Append(text[i]).Append(text[++i]); kept++; continue; }
@@ -404,9 +405,9 @@ public static class Styled
                 // frame. Timing is clamped, so "<frames:0.01>" shows each frame for 0.05 seconds.
                 var run = new Run { Style = style, At = shown,
                     Frames = parts.Select(p => Parse(p, false)).ToArray() };
-                // A line that lists the frames but does not time them still animates, at half a
-                // second each.
-                if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                // A line that lists the frames but does not time them, or times them as NaN, still
+                // animates, at half a second each.
+                if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) && !float.IsNaN(seconds))
                     run.Seconds = Math.Clamp(seconds, 0.05f, 60f);
                 // A frame's own style goes over the style the line reached it with.
                 foreach (var frame in run.Frames)

@@ -48,6 +48,9 @@ public class FloraTests
         // On flat ground past pebbles and stone (0.0455): mossy stone only counts in the shade.
         Assert.Equal((int)FloraKind.FlatStone, Flora.Pick(M, 2, 0.0465f, 0, 0, 0, 0, 0, 1));
         Assert.Equal((int)FloraKind.MossyStone, Flora.Pick(M, 2, 0.0465f, 0, 0, 1, 0, 0, 1));
+        // The fern's weight is its own: in full shade on flat ground it takes 0.14 of the undergrowth.
+        Assert.Equal((int)FloraKind.Fern, Flora.Pick(M, 1, 0.139f, 0, 0, 1, 0, 0, 1));
+        Assert.NotEqual((int)FloraKind.Fern, Flora.Pick(M, 1, 0.141f, 0, 0, 1, 0, 0, 1));
         // Deep water weed grows above -7 m only; past the total the cell stays empty.
         Assert.Equal((int)FloraKind.WaterWeed, Flora.Pick(Flora.Zone.Deep, 0, 0.1f, -3, 0, 0, 0, 0, 1));
         Assert.Equal(-1, Flora.Pick(Flora.Zone.Deep, 0, 0.1f, -8, 0, 0, 0, 0, 1));

@@ -66,7 +66,8 @@ public sealed class Api(string baseUrl)
                 ? await Link.Send(BaseUrl, HttpMethod.Get, "/api/cosmetics/mine", Token)
                 : await Link.Send(BaseUrl, HttpMethod.Post, "/api/cosmetics/wear", Token,
                     JsonSerializer.Serialize(wear, Wire.Json));
-            var parsed = reply.Status == 404 ? null : reply.Json<MyCosmetics>();
+            if (reply.Status == 404) return new MyCosmetics();
+            var parsed = reply.Json<MyCosmetics>();
             if (parsed == null) return new MyCosmetics
             {
                 Error = reply.Ok ? "Unexpected reply from the shop." : $"The shop could not be asked ({reply.Status}).",

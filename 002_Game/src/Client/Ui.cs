@@ -381,7 +381,7 @@ public static class Ui
         right = key.EndsWith("R-CLICK", StringComparison.Ordinal);
         before = null;
         if (!key.EndsWith("CLICK", StringComparison.Ordinal)) return false;
-        var b = key[..^(right ? 7 : 5)].Trim();
+        var b = key[..^(right || key.EndsWith("L-CLICK", StringComparison.Ordinal) ? 7 : 5)].Trim();
         if (b.Length > 0) before = b;
         return true;
     }

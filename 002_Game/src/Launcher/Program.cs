@@ -36,6 +36,11 @@ internal static class Program
         static volatile string _online = "";
         static volatile bool _newsFailed, _quit;
         static volatile AuthResponse? _me;
+        /// <summary>
+        /// What a background task leaves for the main thread, which runs it at the start of the
+        /// next frame, so the accounts it draws are never changed under it.
+        /// </summary>
+        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> _onMain = new();
 
         // Login screen state.
         static string _user = "", _pass = "";
@@ -190,7 +195,8 @@ internal static class Program
                 {
                     // Any other outcome drops the account: a refused token, an unreadable reply or
                     // a server error status. It is removed from the server entry the check was
-                    // started for.
+                    // started for, on the main thread.
+                    _onMain.Enqueue(() => {
                     wantedFor.Accounts.Remove(acct);
                     if (wantedFor.Current == acct.Name)
                         wantedFor.Current = wantedFor.Accounts.FirstOrDefault()?.Name;
@@ -203,6 +209,7 @@ internal static class Program
                     // is checked in turn, or nobody, which shows the login. Each round removes one
                     // account, so the chain always ends.
                     RefreshMe();       // falls through to the login screen
+                    });
                 }
             });
         }
@@ -383,6 +390,7 @@ internal static class Program
             while (!WindowShouldClose() && !_quit && _updater.Phase != Phase.Restarting)
             {
                 Ui.BeginFrame();
+                while (_onMain.TryDequeue(out var next)) next();
                 FinishLogin();
                 // The updater refused the session, so the account is checked again.
                 if (_updater.Refused) { _updater.Refused = false; RefreshMe(); }

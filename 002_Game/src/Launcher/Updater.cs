@@ -116,7 +116,7 @@ public sealed class Updater(string server, string gameDir, Func<string> session)
                 Status = have ? "Ready to play." : "The game has not been published yet. Check back soon.";
                 return;
             }
-            if (!reply.Ok) { throw new HttpRequestException($"The server answered {reply.Status}."); }
+            if (!reply.Ok) { throw new InvalidDataException($"The server answered {reply.Status}."); }
 
             m = reply.Json<UpdateManifest>();
             // Every published path is checked before any is combined with gameDir, so one bad
