@@ -36,12 +36,3 @@ public enum FloraKind : byte
     // On bark and rock
     Lichen, Moss, Driftwood, Shells, // 33..36
 }
-
-// Names the server and the client share.
-public static class GameInfo
-{
-    public const string Title = "Untitled Survival";
-    public const string Folder = "UntitledSurvival";
-    public const string Version = "0.5.0";
-    public const int DefaultPort = 5080;
-}
