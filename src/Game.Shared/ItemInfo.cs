@@ -68,8 +68,8 @@ public sealed class ItemBox
     /// </summary>
     static readonly (string Name, int Id)[] Names =
     {
-        ("plain", 1), ("rock", 3), ("crystal", 7), ("glow", 8), ("wood", 9), ("stone", 10),
-        ("metal", 11), ("cloth", 12), ("glass", 13), ("snow", 14), ("timber", 16), ("fur", 18)
+        ("plain", Plain), ("rock", Rock), ("crystal", Crystal), ("glow", Glow), ("wood", Boards), ("stone", Blocks),
+        ("metal", Metal), ("cloth", Cloth), ("glass", Glass), ("snow", Snow), ("timber", Timber), ("fur", Fur)
     };
 }
 
@@ -126,7 +126,7 @@ public sealed class ItemInfo
     /// </summary>
     public ItemType Type => (ItemType)Math.Clamp(Kind, 0, 5);
     [JsonIgnore]
-    public int Piece => Kind == 5 ? Build > 0 && Build <= Defs.Pieces.Length ? Build - 1 : -1 : -1;
+    public int Piece => Kind == (int)ItemType.Build ? Build > 0 && Build <= Defs.Pieces.Length ? Build - 1 : -1 : -1;
     /// <summary>
     /// Slot is clamped to 0..3 in the same way.
     /// </summary>

@@ -261,9 +261,9 @@ public static class Items
             PieceShape.Wheel => "Stand it in running water: a river turns it into power, day and night",
             PieceShape.Bed => "Yours once it stands: when you die you may wake at it instead of at the spawn point",
             PieceShape.Belt => "Carries what lies on it, point to point",
-            PieceShape.Wire => index == 58 ? "Carries power, point to point: 240 watts on one line"
+            PieceShape.Wire => (Piece)index == Piece.HeavyWire ? "Carries power, point to point: 240 watts on one line"
                 : "Carries power, point to point: 60 watts on one line",
-            PieceShape.Pipe => index == 57 ? "Carries water, point to point: 8 litres a second"
+            PieceShape.Pipe => (Piece)index == Piece.GlassPipe ? "Carries water, point to point: 8 litres a second"
                 : "Carries water, point to point: 2 litres a second",
             PieceShape.Tank => "Holds 1500 litres. Pipes fill it and draw from it",
             PieceShape.HandPump => "Stand it by water. Every stroke brings some up: into a bucket, a pipe or the soil at its foot",
@@ -308,8 +308,8 @@ public static class Items
             PieceShape.Still => Tonics.StillModel(),
             PieceShape.Solar => ItemModels.Solar(),
             PieceShape.Belt => ItemModels.Belt(),
-            PieceShape.Wire => index == 58 ? WaterModels.HeavyWire() : ItemModels.Wire(),
-            PieceShape.Pipe => index == 57 ? WaterModels.GlassPipe() : WaterModels.WoodPipe(),
+            PieceShape.Wire => (Piece)index == Piece.HeavyWire ? WaterModels.HeavyWire() : ItemModels.Wire(),
+            PieceShape.Pipe => (Piece)index == Piece.GlassPipe ? WaterModels.GlassPipe() : WaterModels.WoodPipe(),
             PieceShape.Tank => WaterModels.Tank(),
             PieceShape.HandPump => WaterModels.HandPump(),
             PieceShape.Pump => WaterModels.Pump(),
@@ -367,7 +367,7 @@ public static class Items
         });
 
     private static ItemInfo Pick(string id, string name, string bar, int bonus, int tier, float damage, uint head, uint dark)
-        => Make(id, name, ItemType.Tool, tier >= 4 ? $"{bonus + 1} stone a swing. Breaks any ore" : $"{bonus + 1} stone a swing. Breaks veldrite ore", ItemModels.Pick(head, dark)).With(i =>
+        => Make(id, name, ItemType.Tool, tier >= PickVeldrite ? $"{bonus + 1} stone a swing. Breaks any ore" : $"{bonus + 1} stone a swing. Breaks veldrite ore", ItemModels.Pick(head, dark)).With(i =>
         {
             i.Damage = damage;
             i.Cooldown = 0.65f;
@@ -440,7 +440,7 @@ public static class Items
     /// <summary>Which tool breaks a node: 0 a fist, 1 a pickaxe, 2 stone, 3 tawnite, 4 veldrite.</summary>
     public static int PickNeeded(NodeKind kind, int oreTier) => kind switch
     {
-        NodeKind.Rock => 1,
+        NodeKind.Rock => PickWood,
         NodeKind.Ore => Math.Max(1, oreTier) + 1,
         _ => 0
     };
@@ -524,14 +524,14 @@ public static class Items
             i.Bonus = 0;
             i.Tier = PickWood;
         }),
-        Make("axe", "Stone Axe", ItemType.Tool, "3 wood from every swing", ItemModels.Axe(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("axe", "Stone Axe", ItemType.Tool, "3 wood from every swing", ItemModels.Axe(Flint, FlintDark)).With(i =>
         {
             i.Damage = 12f;
             i.Cooldown = 0.7f;
             i.Gathers = "wood";
             i.Bonus = 2;
         }),
-        Make("pickaxe", "Stone Pickaxe", ItemType.Tool, "Double stone from every swing. Breaks cinder and tawnite ore", ItemModels.Pick(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("pickaxe", "Stone Pickaxe", ItemType.Tool, "Double stone from every swing. Breaks cinder and tawnite ore", ItemModels.Pick(Flint, FlintDark)).With(i =>
         {
             i.Damage = 10f;
             i.Cooldown = 0.7f;
@@ -539,20 +539,20 @@ public static class Items
             i.Bonus = 1;
             i.Tier = PickStone;
         }),
-        Make("spade", "Spade", ItemType.Tool, "Shapes the ground: raise, lower, level, smooth", ItemModels.Spade(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("spade", "Spade", ItemType.Tool, "Shapes the ground: raise, lower, level, smooth", ItemModels.Spade(Flint, FlintDark)).With(i =>
         {
             i.Damage = 9f;
             i.Cooldown = 0.7f;
             i.Acts = "shape";
             i.Recipe = Cost(4, 3);
         }),
-        Make("trowel", "Trowel", ItemType.Tool, "Sets out plants and stones, or clears them", ItemModels.Trowel(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("trowel", "Trowel", ItemType.Tool, "Sets out plants and stones, or clears them", ItemModels.Trowel(Flint, FlintDark)).With(i =>
         {
             i.Damage = 6f;
             i.Acts = "plant";
             i.Recipe = Cost(2, 2);
         }),
-        Make("shears", "Shears", ItemType.Tool, "Takes the wool off a sheep, and it grows back", ItemModels.Shears(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("shears", "Shears", ItemType.Tool, "Takes the wool off a sheep, and it grows back", ItemModels.Shears(Flint, FlintDark)).With(i =>
         {
             i.Damage = 6f;
             i.Acts = "shear";
@@ -576,9 +576,9 @@ public static class Items
             i.Recipe = Cost(6, 0);
         }),
         SpearOf("wood_spear", "Sharpened Stick", 11f, 3.9f, 0xC9A26Bu, 0x5E4026u, Cost(4, 0)),
-        SpearOf("spear", "Stone Spear", 18f, 4.2f, 0x9EA09Cu, 0x686A6Au, Cost(5, 2)),
+        SpearOf("spear", "Stone Spear", 18f, 4.2f, Flint, FlintDark, Cost(5, 2)),
         // Heavy and slow: the price of 24 damage.
-        Make("sword", "Stone Sword", ItemType.Weapon, "24 damage. The hardest hitter", ItemModels.Sword(0x9EA09Cu, 0x686A6Au)).With(i =>
+        Make("sword", "Stone Sword", ItemType.Weapon, "24 damage. The hardest hitter", ItemModels.Sword(Flint, FlintDark)).With(i =>
         {
             i.Damage = 24f;
             i.Reach = 3.2f;
@@ -586,9 +586,9 @@ public static class Items
             i.Recipe = Cost(3, 8);
         }),
         // Armour: per slot, a much smaller price than stone, and each piece a little weaker.
-        Armour("bark_helmet", "Bark Helmet", WearSlot.Head, 6f, 0x8A5E36u, 0x5E4026u, 8, 0),
-        Armour("bark_vest", "Bark Vest", WearSlot.Body, 12f, 0x8A5E36u, 0x5E4026u, 16, 0),
-        Armour("bark_greaves", "Bark Greaves", WearSlot.Legs, 8f, 0x8A5E36u, 0x5E4026u, 12, 0),
+        Armour("bark_helmet", "Bark Helmet", WearSlot.Head, 6f, Bark, BarkDark, 8, 0),
+        Armour("bark_vest", "Bark Vest", WearSlot.Body, 12f, Bark, BarkDark, 16, 0),
+        Armour("bark_greaves", "Bark Greaves", WearSlot.Legs, 8f, Bark, BarkDark, 12, 0),
         Armour("hide_cap", "Hide Cap", WearSlot.Head, 9f, 0x9B6B43u, 0x6E4A2Cu, 0, 0).With(i =>
         {
             i.Recipe = new() { ["hide"] = 3 };
@@ -604,9 +604,9 @@ public static class Items
         Armour("wool_cap", "Wool Cap", WearSlot.Head, 5f, 0xE6E0D2u, 0xB4AC9Cu, 0, 0).With(Woollen(3)),
         Armour("wool_coat", "Wool Coat", WearSlot.Body, 10f, 0xE6E0D2u, 0xB4AC9Cu, 0, 0).With(Woollen(6)),
         Armour("wool_leggings", "Wool Leggings", WearSlot.Legs, 7f, 0xE6E0D2u, 0xB4AC9Cu, 0, 0).With(Woollen(4)),
-        Armour("stone_helmet", "Stone Helmet", WearSlot.Head, 12f, 0x9EA09Cu, 0x686A6Au, 4, 12),
-        Armour("stone_vest", "Stone Plate", WearSlot.Body, 24f, 0x9EA09Cu, 0x686A6Au, 6, 24),
-        Armour("stone_greaves", "Stone Greaves", WearSlot.Legs, 16f, 0x9EA09Cu, 0x686A6Au, 5, 16),
+        Armour("stone_helmet", "Stone Helmet", WearSlot.Head, 12f, Flint, FlintDark, 4, 12),
+        Armour("stone_vest", "Stone Plate", WearSlot.Body, 24f, Flint, FlintDark, 6, 24),
+        Armour("stone_greaves", "Stone Greaves", WearSlot.Legs, 16f, Flint, FlintDark, 5, 16),
         // Food out of the water.
         Make("fishing_rod", "Fishing Rod", ItemType.Tool, "Cast it on water, wait for the float to dip", ItemModels.Rod()).With(i =>
         {
@@ -648,56 +648,56 @@ public static class Items
             i.Recipe = Parts(("turtle_shell", 1), ("hide", 2));
         }),
         Make("woodcap", "Woodcap", ItemType.Food, "A mushroom from the forest floor", ItemModels.Mushroom()).With(i => i.Food = 9f),
-        Lump("cinder", "Cinder", "Burns hot. For torches, and the best furnace fuel", 0x2B2A2Eu, 0xF0642Du)
+        Lump("cinder", "Cinder", "Burns hot. For torches, and the best furnace fuel", Cinder, CinderGlow)
             .With(i => i.Burns = 12f),
-        Ore("tawnite_ore", "Tawnite Ore", "tawnite", 6f, 0x8E8478u, 0xD9924Bu),
-        Ore("veldrite_ore", "Veldrite Ore", "veldrite", 9f, 0x6C7684u, 0x57C2B8u),
-        Make("emberglass", "Emberglass", ItemType.Material, "Warm to the touch. For the best gear there is", ItemModels.Shards(0xFF5A36u, 0xFFB36Bu)),
-        Bar("tawnite", "Tawnite Bar", 0xD9924Bu, 0x9A5E2Cu),
-        Bar("veldrite", "Veldrite Bar", 0x57C2B8u, 0x2C7A78u),
-        Axe("tawnite_axe", "Tawnite Axe", "tawnite", 3, 16f, 0xD9924Bu, 0x9A5E2Cu),
-        Pick("tawnite_pickaxe", "Tawnite Pickaxe", "tawnite", 2, 3, 14f, 0xD9924Bu, 0x9A5E2Cu),
-        Blade("tawnite_sword", "Tawnite Sword", 32f, 3.2f, 0xD9924Bu, 0x9A5E2Cu, Parts(("tawnite", 5), ("wood", 2))),
-        SpearOf("tawnite_spear", "Tawnite Spear", 25f, 4.3f, 0xD9924Bu, 0x9A5E2Cu, Parts(("tawnite", 3), ("wood", 4))),
-        Axe("veldrite_axe", "Veldrite Axe", "veldrite", 4, 20f, 0x57C2B8u, 0x2C7A78u),
-        Pick("veldrite_pickaxe", "Veldrite Pickaxe", "veldrite", 3, 4, 18f, 0x57C2B8u, 0x2C7A78u),
-        Blade("veldrite_sword", "Veldrite Sword", 40f, 3.3f, 0x57C2B8u, 0x2C7A78u, Parts(("veldrite", 5), ("wood", 2))),
-        SpearOf("veldrite_spear", "Veldrite Spear", 32f, 4.4f, 0x57C2B8u, 0x2C7A78u, Parts(("veldrite", 3), ("wood", 4))),
-        Blade("ember_blade", "Emberglass Blade", 50f, 3.5f, 0xFF5A36u, 0x2C7A78u, Parts(("emberglass", 6), ("veldrite", 3), ("wood", 2))),
-        SpearOf("ember_spear", "Emberglass Spear", 40f, 4.5f, 0xFF5A36u, 0x2C7A78u, Parts(("emberglass", 4), ("veldrite", 2), ("wood", 4))),
-        Armour("tawnite_helmet", "Tawnite Helmet", WearSlot.Head, 14f, 0xD9924Bu, 0x9A5E2Cu, 0, 0).With(i =>
+        Ore("tawnite_ore", "Tawnite Ore", "tawnite", 6f, 0x8E8478u, Tawn),
+        Ore("veldrite_ore", "Veldrite Ore", "veldrite", 9f, 0x6C7684u, Veld),
+        Make("emberglass", "Emberglass", ItemType.Material, "Warm to the touch. For the best gear there is", ItemModels.Shards(Ember, EmberLight)),
+        Bar("tawnite", "Tawnite Bar", Tawn, TawnDark),
+        Bar("veldrite", "Veldrite Bar", Veld, VeldDark),
+        Axe("tawnite_axe", "Tawnite Axe", "tawnite", 3, 16f, Tawn, TawnDark),
+        Pick("tawnite_pickaxe", "Tawnite Pickaxe", "tawnite", 2, PickTawnite, 14f, Tawn, TawnDark),
+        Blade("tawnite_sword", "Tawnite Sword", 32f, 3.2f, Tawn, TawnDark, Parts(("tawnite", 5), ("wood", 2))),
+        SpearOf("tawnite_spear", "Tawnite Spear", 25f, 4.3f, Tawn, TawnDark, Parts(("tawnite", 3), ("wood", 4))),
+        Axe("veldrite_axe", "Veldrite Axe", "veldrite", 4, 20f, Veld, VeldDark),
+        Pick("veldrite_pickaxe", "Veldrite Pickaxe", "veldrite", 3, PickVeldrite, 18f, Veld, VeldDark),
+        Blade("veldrite_sword", "Veldrite Sword", 40f, 3.3f, Veld, VeldDark, Parts(("veldrite", 5), ("wood", 2))),
+        SpearOf("veldrite_spear", "Veldrite Spear", 32f, 4.4f, Veld, VeldDark, Parts(("veldrite", 3), ("wood", 4))),
+        Blade("ember_blade", "Emberglass Blade", 50f, 3.5f, Ember, VeldDark, Parts(("emberglass", 6), ("veldrite", 3), ("wood", 2))),
+        SpearOf("ember_spear", "Emberglass Spear", 40f, 4.5f, Ember, VeldDark, Parts(("emberglass", 4), ("veldrite", 2), ("wood", 4))),
+        Armour("tawnite_helmet", "Tawnite Helmet", WearSlot.Head, 14f, Tawn, TawnDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("tawnite", 5));
         }),
-        Armour("tawnite_plate", "Tawnite Plate", WearSlot.Body, 28f, 0xD9924Bu, 0x9A5E2Cu, 0, 0).With(i =>
+        Armour("tawnite_plate", "Tawnite Plate", WearSlot.Body, 28f, Tawn, TawnDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("tawnite", 9));
         }),
-        Armour("tawnite_greaves", "Tawnite Greaves", WearSlot.Legs, 19f, 0xD9924Bu, 0x9A5E2Cu, 0, 0).With(i =>
+        Armour("tawnite_greaves", "Tawnite Greaves", WearSlot.Legs, 19f, Tawn, TawnDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("tawnite", 7));
         }),
-        Armour("veldrite_helmet", "Veldrite Helmet", WearSlot.Head, 16f, 0x57C2B8u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("veldrite_helmet", "Veldrite Helmet", WearSlot.Head, 16f, Veld, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("veldrite", 5));
         }),
-        Armour("veldrite_plate", "Veldrite Plate", WearSlot.Body, 33f, 0x57C2B8u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("veldrite_plate", "Veldrite Plate", WearSlot.Body, 33f, Veld, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("veldrite", 9));
         }),
-        Armour("veldrite_greaves", "Veldrite Greaves", WearSlot.Legs, 22f, 0x57C2B8u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("veldrite_greaves", "Veldrite Greaves", WearSlot.Legs, 22f, Veld, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("veldrite", 7));
         }),
-        Armour("ember_helmet", "Emberglass Helm", WearSlot.Head, 18f, 0xFF5A36u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("ember_helmet", "Emberglass Helm", WearSlot.Head, 18f, Ember, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("emberglass", 4), ("veldrite", 2));
         }),
-        Armour("ember_plate", "Emberglass Plate", WearSlot.Body, 38f, 0xFF5A36u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("ember_plate", "Emberglass Plate", WearSlot.Body, 38f, Ember, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("emberglass", 8), ("veldrite", 4));
         }),
-        Armour("ember_greaves", "Emberglass Greaves", WearSlot.Legs, 24f, 0xFF5A36u, 0x2C7A78u, 0, 0).With(i =>
+        Armour("ember_greaves", "Emberglass Greaves", WearSlot.Legs, 24f, Ember, VeldDark, 0, 0).With(i =>
         {
             i.Recipe = Parts(("emberglass", 6), ("veldrite", 3));
         })
