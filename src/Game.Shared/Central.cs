@@ -385,7 +385,7 @@ public static class CosmeticRules
             if (kept.Exists(o => o.Slot == slot)) continue;
             // A fresh copy carries only these fields plus the art its slot's kind sets below.
             // Anything else the input held is left behind.
-            var out0 = (new CosmeticInfo
+            var copy = (new CosmeticInfo
             {
                 Id = c.Id,
                 Name = Cut(c.Name, 40),
@@ -395,7 +395,7 @@ public static class CosmeticRules
                 Glow = c.Glow,
             });
             // A name that is empty after trimming falls back to the id.
-            if (out0.Name!.Length == 0) out0.Name = out0.Id;
+            if (copy.Name!.Length == 0) copy.Name = copy.Id;
             switch (slot)
             {
                 case "hat":
@@ -403,33 +403,33 @@ public static class CosmeticRules
                     // Each `continue` inside this switch skips the Add at the end, so the piece is
                     // dropped. A hat or back piece needs boxes.
                     if (c.Boxes == null || c.Boxes.Count <= 0) continue;
-                    out0.Boxes = new List<ItemBox>();
+                    copy.Boxes = new List<ItemBox>();
                     foreach (var b in c.Boxes)
                     {
                         // Null boxes are skipped without counting toward the limit of 32.
                         if (b == null) continue;
-                        if (out0.Boxes.Count >= 32) break;
+                        if (copy.Boxes.Count >= CosmeticInfo.MaxBoxes) break;
                         // Positions are clamped to ±Reach, sides to [MinSide, Reach], and the
                         // colour to its low 24 bits. A non-finite position becomes 0 and a
                         // non-finite side 0.1.
-                        out0.Boxes.Add(new ItemBox(
+                        copy.Boxes.Add(new ItemBox(
                             Lim(b.X, -Reach, Reach, 0), Lim(b.Y, -Reach, Reach, 0), Lim(b.Z, -Reach, Reach, 0),
                             Lim(b.W, MinSide, Reach, .1f), Lim(b.H, MinSide, Reach, .1f), Lim(b.D, MinSide, Reach, .1f),
                             b.C & 0xFFFFFFu));
                     }
                     // A list of only null boxes leaves nothing to show.
-                    if (out0.Boxes.Count == 0) continue;
+                    if (copy.Boxes.Count == 0) continue;
                     break;
                 case "cape":
                 {
                     // Colours keep only their low 24 bits.
-                    out0.Color = c.Color & 0xFFFFFFu;
-                    out0.Color2 = c.Color2 & 0xFFFFFFu;
+                    copy.Color = c.Color & 0xFFFFFFu;
+                    copy.Color2 = c.Color2 & 0xFFFFFFu;
                     var p = (c.Pattern ?? "").Trim().ToLowerInvariant();
                     // An unknown pattern becomes "plain".
-                    out0.Pattern = Array.IndexOf(CosmeticInfo.Patterns, p) < 0 ? "plain" : p;
+                    copy.Pattern = Array.IndexOf(CosmeticInfo.Patterns, p) < 0 ? "plain" : p;
                     // Clamped to [0.4, 1.2]. A non-finite length becomes 0.9.
-                    out0.Length = Lim(c.Length, .4f, 1.2f, .9f);
+                    copy.Length = Lim(c.Length, .4f, 1.2f, .9f);
                     break;
                 }
                 default:
@@ -439,7 +439,7 @@ public static class CosmeticRules
                     var f = c.Fx;
                     if (f == null) continue;
                     var shape = (f.Shape ?? "").Trim().ToLowerInvariant();
-                    out0.Fx = new CosmeticFx
+                    copy.Fx = new CosmeticFx
                     {
                         Shape = Array.IndexOf(CosmeticInfo.Shapes, shape) < 0 ? "square" : shape,
                         Color = f.Color & 0xFFFFFFu, Color2 = f.Color2 & 0xFFFFFFu,
@@ -451,7 +451,7 @@ public static class CosmeticRules
                     break;
                 }
             }
-            kept.Add(out0);
+            kept.Add(copy);
         }
         return kept;
     }

@@ -78,11 +78,11 @@ public static class Frames
         // host.
         byte[] target = new byte[one[Magic.Length + 1] + 3];
         await s.ReadExactlyAsync(target, ct);
-        byte[] versionise = new byte[target[^1]];
-        await s.ReadExactlyAsync(versionise, ct);
+        byte[] version = new byte[target[^1]];
+        await s.ReadExactlyAsync(version, ct);
         return (Encoding.ASCII.GetString(target, 0, target.Length - 3),
                 BinaryPrimitives.ReadUInt16BigEndian(target.AsSpan(target.Length - 3)),
-                Encoding.ASCII.GetString(versionise));
+                Encoding.ASCII.GetString(version));
     }
 
     public static byte[] Pack(byte type, ReadOnlySpan<byte> payload)

@@ -34,7 +34,7 @@ public static class Link
       // token alone.
       connect.CancelAfter(TimeSpan.FromSeconds(8));
       await tcp.ConnectAsync(host, port, connect.Token);
-      await tcp.GetStream().WriteAsync(Frames.Hello(host, port, "0.5.0"), ct);
+      await tcp.GetStream().WriteAsync(Frames.Hello(host, port, GameInfo.Version), ct);
       return tcp;
     }
     catch (Exception e) when (e is SocketException or IOException)
@@ -87,21 +87,21 @@ public static class Link
     {
       var s = tcp.GetStream();
       var ask = new Frames.Ask { M = method.Method, P = path, T = token, B = json };
-      await Frames.Write(s, 1, JsonSerializer.SerializeToUtf8Bytes(ask, Wire.Json), ct);
+      await Frames.Write(s, Frames.Request, JsonSerializer.SerializeToUtf8Bytes(ask, Wire.Json), ct);
       var reply = new Reply();
       using var mem = new MemoryStream();
       while (true)
       {
         // Frame kinds: 2 carries the status, 3 a body chunk, 4 ends the reply. Anything else
         // fails. Each payload is capped at 16 MiB.
-        var (head, payload) = await Frames.Read(s, 16777216, ct)
+        var (head, payload) = await Frames.Read(s, Frames.MaxFromServer, ct)
             ?? throw new HttpRequestException("The server closed the connection.");
-        if (head == 2)
+        if (head == Frames.Response)
         {
           reply.Status = JsonSerializer.Deserialize<Frames.Answer>(payload, Wire.Json)?.S ?? 0;
           continue;
         }
-        if (head == 3)
+        if (head == Frames.Data)
         {
           // Ok is checked per chunk, so chunks that arrive before the status frame land in Body,
           // not in the caller's target.
@@ -110,7 +110,7 @@ public static class Link
           progress?.Invoke(payload.Length);
           continue;
         }
-        if (head != 4)
+        if (head != Frames.End)
           throw new HttpRequestException("Unexpected reply from the server.");
         reply.Body = mem.ToArray();
         return reply;

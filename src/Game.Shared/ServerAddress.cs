@@ -28,7 +28,7 @@ public static class ServerAddress
         // Any path beyond "/" is refused.
         if (uri.AbsolutePath.Length > 1) return null;
         var host = uri.HostNameType == UriHostNameType.IPv6 ? "[" + uri.Host.Trim('[', ']') + "]" : uri.Host.ToLowerInvariant();
-        return tcp ? $"{Tcp}://{host}:{(uri.Port > 0 ? uri.Port : 5080)}"
+        return tcp ? $"{Tcp}://{host}:{(uri.Port > 0 ? uri.Port : GameInfo.DefaultPort)}"
                    : uri.Scheme + "://" + host + (uri.IsDefaultPort ? "" : ":" + uri.Port);
     }
 
@@ -39,7 +39,7 @@ public static class ServerAddress
         if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || uri.Scheme != Tcp) return url.TrimEnd('/');
         var host = uri.HostNameType == UriHostNameType.IPv6 ? "[" + uri.Host.Trim('[', ']') + "]" : uri.Host;
         // The default tcp port is left out of the name shown.
-        return uri.Port == 5080 || uri.Port <= 0 ? host : $"{host}:{uri.Port}";
+        return uri.Port == GameInfo.DefaultPort || uri.Port <= 0 ? host : $"{host}:{uri.Port}";
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ public static class ServerAddress
     public static bool IsTcp(string url) => url.StartsWith("tcp://", StringComparison.Ordinal);
 
     /// The host and port a tcp address reaches.
-    public static (string Host, int Port) Split(string url) { var uri = new Uri(url); return (uri.Host.Trim('[', ']'), uri.Port > 0 ? uri.Port : 5080); }
+    public static (string Host, int Port) Split(string url) { var uri = new Uri(url); return (uri.Host.Trim('[', ']'), uri.Port > 0 ? uri.Port : GameInfo.DefaultPort); }
 
     /// True for an address that is neither https nor on this machine.
     public static bool IsOpen(string url) => !url.StartsWith("https://", StringComparison.Ordinal) && !IsLocal(url);
@@ -91,5 +91,5 @@ public sealed class ServerStatus
     public ServerInfo? Info;
     public int Ms;
     /// A server that is up but runs another version than this one.
-    public bool WrongVersion => Up && Info?.Version != "0.5.0";
+    public bool WrongVersion => Up && Info?.Version != GameInfo.Version;
 }

@@ -34,7 +34,7 @@ public static class ServerBook
         if (over is { Length: > 0 }) return over;
 
         // Where the system keeps the data of programs for this user.
-        string data = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "UntitledSurvival");
+        string data = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), GameInfo.Folder);
         if (Writable(data)) return data;
 
         // No writable data directory: beside the program.
