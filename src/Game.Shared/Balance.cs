@@ -559,8 +559,8 @@ public static class Balance
                         }
                         // A readonly field that is not an array is left out; consts were dropped
                         // above. Unlike row members, bool fields are offered here, as switches.
-                        if (!f.IsInitOnly && Kind(f.FieldType) is { } each)
-                            Add(key, tun.Group, tun.Title, each, note, false,
+                        if (!f.IsInitOnly && Kind(f.FieldType) is { } fieldKind)
+                            Add(key, tun.Group, tun.Title, fieldKind, note, false,
                                 () => Num(f.GetValue(null)), v => { f.SetValue(null, Box(f.FieldType, v)); });
                     }
             }
@@ -661,8 +661,8 @@ public static class Balance
             if (m.Name != "Recipe")
             {
                 if (m.Get() is System.Collections.IDictionary map && map.Count > 0
-                    && map.GetType().GetGenericArguments() is [var k, var v] && k == typeof(string)
-                    && Kind(v) is { } vkind && vkind != "switch")
+                    && map.GetType().GetGenericArguments() is [var keyType, var valueType] && keyType == typeof(string)
+                    && Kind(valueType) is { } vkind && vkind != "switch")
                 {
                     // The keys are copied to a list first. The key is lower-cased, but reads and
                     // writes use the table's own key. A key removed since the scan reads as 0, and
@@ -671,7 +671,7 @@ public static class Balance
                     foreach (var part in map.Keys.Cast<string>().ToList())
                         add(key + "." + part.ToLowerInvariant(), vkind, member,
                             () => map.Contains(part) ? Num(map[part]) : 0,
-                            v2 => { map[part] = Box(v, v2); });
+                            value => { map[part] = Box(valueType, value); });
                     continue;
                 }
             }

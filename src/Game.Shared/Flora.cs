@@ -147,10 +147,10 @@ public static class Flora
     {
         // Indexed by (int)Zone, so the enum order and the size of 8 must match. Each zone needs
         // exactly Layers arrays, and an empty array always yields -1.
-        var G = new FloraRule[8][][];
+        var byZone = new FloraRule[8][][];
 
         // Meadow: the one that has to read as a field, not just have some grass on it.
-        G[(int)Zone.Meadow] = [
+        byZone[(int)Zone.Meadow] = [
             [ // ground cover
                 R(FloraKind.Grass, 0.56f, flat: 1f, steep: 0.75f, shade: -0.35f),
                 R(FloraKind.TallGrass, 0.16f, flat: 0.25f, steep: 1.6f, maxSteep: 0.24f, patch: 18),
@@ -181,7 +181,7 @@ public static class Flora
                 R(FloraKind.Stump, 0.016f, steep: 0.5f, shade: 0.6f, maxSteep: 0.13f),
             ]];
 
-        G[(int)Zone.Desert] = [
+        byZone[(int)Zone.Desert] = [
             [R(FloraKind.DryGrass, 0.07f, steep: 2.6f, maxSteep: 0.24f, patch: 14)],
             [ // the low scrub is about the only thing that grows here
                 R(FloraKind.Sage, 0.05f, flat: 0.5f, steep: 2.8f, maxSteep: 0.24f, patch: 22),
@@ -196,7 +196,7 @@ public static class Flora
                 R(FloraKind.Twigs, 0.02f, steep: 1f),
             ]];
 
-        G[(int)Zone.Tundra] = [
+        byZone[(int)Zone.Tundra] = [
             [
                 R(FloraKind.FrostGrass, 0.10f, flat: 0.6f, steep: 2.2f, maxSteep: 0.24f, patch: 12),
                 R(FloraKind.SnowDrift, 0.05f, steep: 0.2f, maxSteep: 0.09f, patch: 9),
@@ -216,7 +216,7 @@ public static class Flora
                 R(FloraKind.Twigs, 0.03f, steep: 1f, shade: 0.6f),
             ]];
 
-        G[(int)Zone.Alpine] = [
+        byZone[(int)Zone.Alpine] = [
             [
                 R(FloraKind.FrostGrass, 0.05f, flat: 0.4f, steep: 1.6f, maxSteep: 0.2f, low: -99f, high: 36f),
                 R(FloraKind.SnowDrift, 0.07f, steep: 0.3f, maxSteep: 0.1f),
@@ -230,7 +230,7 @@ public static class Flora
                 R(FloraKind.Lichen, 0.30f, flat: 0f, maxSteep: Cliff, low: -99f, high: 38f),
             ]];
 
-        G[(int)Zone.Beach] = [
+        byZone[(int)Zone.Beach] = [
             [R(FloraKind.DryGrass, 0.05f, steep: 2f, maxSteep: 0.2f, patch: 9)],
             [R(FloraKind.Scrub, 0.015f, steep: 1f)],
             [ // shells and broken logs, and stone where the land has some
@@ -240,7 +240,7 @@ public static class Flora
                 R(FloraKind.Stone, 0.015f, flat: 0.5f, steep: 2.5f, maxSteep: Cliff),
             ]];
 
-        G[(int)Zone.Shore] = [
+        byZone[(int)Zone.Shore] = [
             [R(FloraKind.Reeds, 0.45f, steep: 0.5f, maxSteep: 0.16f, patch: 10)],
             [R(FloraKind.Reeds, 0.12f, steep: 0.5f, maxSteep: 0.16f)],
             [
@@ -249,7 +249,7 @@ public static class Flora
                 R(FloraKind.Driftwood, 0.02f, steep: 0.4f, maxSteep: 0.12f),
             ]];
 
-        G[(int)Zone.Shallows] = [
+        byZone[(int)Zone.Shallows] = [
             [
                 R(FloraKind.WaterWeed, 0.15f, maxSteep: Cliff),
                 R(FloraKind.Lily, 0.07f, maxSteep: Cliff, patch: 9),
@@ -260,14 +260,14 @@ public static class Flora
                 R(FloraKind.Stone, 0.02f, maxSteep: Cliff),
             ]];
 
-        G[(int)Zone.Deep] = [
+        byZone[(int)Zone.Deep] = [
             [R(FloraKind.WaterWeed, 0.15f, maxSteep: Cliff, low: -7f)],
             [],
             [R(FloraKind.Pebbles, 0.04f, maxSteep: Cliff, low: -5f),
                 R(FloraKind.Stone, 0.015f, maxSteep: Cliff, low: -5f)],
         ];
 
-        return G;
+        return byZone;
     }
 
     /// <summary>The candidate that occupies a cell, or -1 when empty ground is the winner.</summary>

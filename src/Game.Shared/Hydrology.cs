@@ -74,7 +74,7 @@ public sealed class River
             // Each sample reads the vertex before it, so start is at least 1. A pool pushes it
             // further out: Pool 6 gives ceil(6 × 1.3 / 4) = 2.
             int start = Math.Max(1, Pool > 0 ? (int)Math.Ceiling(Pool * 1.3f / 4f) : 1);
-            var cs = new List<float>();
+            var flows = new List<float>();
             // Floored at 0.005 so a zero or negative roughness cannot divide by zero or flip the
             // sign.
             float n = Math.Max(0.005f, HydroRules.Roughness);
@@ -93,14 +93,14 @@ public sealed class River
                 float radius = Bed[i] / 2.0f;   // wet area over wetted perimeter for a box section
                 // Manning's form, area × radius^(2/3) × √slope / n. For example, W 4, Bed 1, slope
                 // 0.01 and n 0.03 give 4 × 0.63 × 0.1 / 0.03 ≈ 8.4.
-                cs.Add(area * MathF.Pow(radius, 2f / 3f) * (float)Math.Sqrt(slope) / n);
+                flows.Add(area * MathF.Pow(radius, 2f / 3f) * (float)Math.Sqrt(slope) / n);
             }
             // With no usable sample, half the first vertex's cross-section stands in.
-            if (cs.Count == 0) return W[0] * Bed[0] * 0.5f;
-            cs.Sort();
+            if (flows.Count == 0) return W[0] * Bed[0] * 0.5f;
+            flows.Sort();
             // The middle of the sorted list. With an even count this is the upper of the two
             // middle values.
-            return cs[cs.Count / 2];
+            return flows[flows.Count / 2];
         }
     }
 }

@@ -155,8 +155,8 @@ public static class Mobs
             // One seat sits midway between front and back; more seats split that length into equal
             // slots from front to back. With front 1, back -1 and two seats, seat 0 lands at 0.5
             // and seat 1 at -0.5.
-            float behind = seats == 1 ? (front + back) / 2f : front + (back - front) * (seat + 0.5f) / seats;
-            return new System.Numerics.Vector3(0, top, behind) * Mobs.Scale(type);
+            float seatZ = seats == 1 ? (front + back) / 2f : front + (back - front) * (seat + 0.5f) / seats;
+            return new System.Numerics.Vector3(0, top, seatZ) * Mobs.Scale(type);
         }
         System.Numerics.Vector3 at = type.Body switch
         {
@@ -284,15 +284,15 @@ public struct Rng
     /// Rng is a struct, so a copy carries its own state. Drawing from a copy does not advance the
     /// original.
     /// </summary>
-    uint _a;
+    uint _state;
 
-    public Rng(uint seed) => _a = seed;
+    public Rng(uint seed) => _state = seed;
 
     public double Next()
     {
         // uint arithmetic wraps without error here, and that wrap is part of the sequence.
-        _a += 0x6D2B79F5;
-        uint t = _a;
+        _state += 0x6D2B79F5;
+        uint t = _state;
         t = (t ^ (t >> 15)) * (t | 1);
         t ^= t + ((t ^ (t >> 7)) * (t | 61));
         // Dividing by 2^32 maps the full 32-bit state to [0, 1).

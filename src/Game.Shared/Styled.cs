@@ -232,7 +232,7 @@ public static class Styled
         var sb = new System.Text.StringBuilder();
         // For each tag open, its name and whether its marker was put out: an effect that moves
         // was dropped, so closing it must not show either.
-        var showns = new List<(string tag, bool shown)>();
+        var openTags = new List<(string tag, bool shown)>();
         // inside is true between an opening and a closing frames tag. others is true once the
         // first bar of that group is passed; from then on everything but tags is dropped until
         // frames closes.
@@ -258,21 +258,21 @@ public static class Styled
                 {
                     // As in Parse, a close tag ends the latest tag of its name, or the latest tag
                     // when it has none, and every tag opened after it.
-                    int at = tag.Length == 0 ? showns.Count - 1 : showns.FindLastIndex(s => s.tag == tag);
+                    int at = tag.Length == 0 ? openTags.Count - 1 : openTags.FindLastIndex(s => s.tag == tag);
                     // A close tag without a name only shows if its opening tag put a marker out.
                     if (tag.Length == 0)
                     {
-                        if (at >= 0 && showns[at].shown) sb.Append("</>");
+                        if (at >= 0 && openTags[at].shown) sb.Append("</>");
                     }
                     else if (!EffectName(tag))
                         sb.Append("</").Append(tag == "flow" ? "gradient" : tag).Append('>');
-                    if (at >= 0) showns.RemoveRange(at, showns.Count - at);
+                    if (at >= 0) openTags.RemoveRange(at, openTags.Count - at);
                     continue;
                 }
                 // reset closes every open tag, so the stack of markers shown is emptied with it.
-                if (tag == "reset") { showns.Clear(); sb.Append("<reset>"); continue; }
-                if (EffectName(tag)) { showns.Add((tag, false)); continue; }
-                showns.Add((tag, true));
+                if (tag == "reset") { openTags.Clear(); sb.Append("<reset>"); continue; }
+                if (EffectName(tag)) { openTags.Add((tag, false)); continue; }
+                openTags.Add((tag, true));
                 // A moving gradient becomes a still one with the same two colours.
                 if (tag == "flow") sb.Append("<gradient:").Append(arg).Append('>');
                 else sb.Append(text, i - tagLength + 1, tagLength);
@@ -317,16 +317,16 @@ public static class Styled
         // Each open tag holds the style from before it, which is what closing it brings back.
         var open = new List<(string tag, Style style)>();
         Style style = default;
-        var text_ = new System.Text.StringBuilder();
+        var pending = new System.Text.StringBuilder();
         int shown = 0;
         var made = new List<Gradient>();
 
         void Flush()
         {
-            if (text_.Length == 0) return;
-            runs.Add(new Run { Text = text_.ToString(), Style = style, At = shown });
-            shown += text_.Length;
-            text_.Clear();
+            if (pending.Length == 0) return;
+            runs.Add(new Run { Text = pending.ToString(), Style = style, At = shown });
+            shown += pending.Length;
+            pending.Clear();
         }
 
         // Close every tag from index on and bring back the style from before it; a gradient
@@ -356,14 +356,14 @@ public static class Styled
             // A backslash before a "<" or another backslash puts out that letter as it is.
             if (c == '\\' && i + 1 < text.Length && text[i + 1] is '<' or '\\')
             {
-                text_.Append(text[++i]);
+                pending.Append(text[++i]);
                 continue;
             }
 
             if (c != '<' || !ReadTag(text, i, out int length, out string name, out string arg, out bool closing))
             {
                 // Control characters, tabs among them, are dropped.
-                if (c >= ' ') text_.Append(c);
+                if (c >= ' ') pending.Append(c);
                 continue;
             }
             i += length - 1;
@@ -395,7 +395,7 @@ public static class Styled
                 i = end < 0 ? text.Length - 1 : end + "</frames>".Length - 1;
                 // Inside a frame, a nested frames body is put out as plain letters without being
                 // parsed, so frames never nest.
-                if (!frames) { text_.Append(body); continue; }
+                if (!frames) { pending.Append(body); continue; }
 
                 Flush();
                 string[] parts = body.Split('|');

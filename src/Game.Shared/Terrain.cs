@@ -23,8 +23,8 @@ public sealed class Cave
     public float MouthYaw, Deepest, Length;
 
     /// <summary>
-    /// X0, Z0, W and H are counted in two-metre squares; FW and FH are counted in fine steps. FI
-    /// offsets by X0 * 2, which matches Sub.
+    /// X0, Z0, W and H are counted in two-metre squares; FW and FH are counted in fine steps.
+    /// FineIndex offsets by X0 * Sub.
     /// </summary>
     internal int X0, Z0, W, H, FW, FH;
 
@@ -37,19 +37,19 @@ public sealed class Cave
 
     byte SqAt(int ix, int iz)
     {
-        // The unsigned compare catches both sides. Anything outside reads as uncut. Rows in Sq are
-        // W wide, even though the last column and row are never read.
+        // The unsigned compare catches both sides. Anything outside reads as uncut. Rows in Squares
+        // are W wide, even though the last column and row are never read.
         if ((uint)(ix - X0) >= (uint)(W - 1) || (uint)(iz - Z0) >= (uint)(H - 1)) return 0;
-        return Sq[(iz - Z0) * W + ix - X0];
+        return Squares[(iz - Z0) * W + ix - X0];
     }
 
     public bool LidAt(int ix, int iz) => SqAt(ix, iz) == 2;
     public bool CutSquare(int ix, int iz) => SqAt(ix, iz) != 0;
     public bool OpenAt(int ix, int iz) => SqAt(ix, iz) == 1;
 
-    int FI(int fx, int fz)
+    int FineIndex(int fx, int fz)
     {
-        int x = fx - X0 * 2, z = fz - Z0 * 2;
+        int x = fx - X0 * Sub, z = fz - Z0 * Sub;
         // A result of -1 makes FloorF, RoofF and HillF return NaN, DimF return 0, and HollowF
         // return false. Every comparison with NaN is false.
         if ((uint)x >= (uint)FW || (uint)z >= (uint)FH) return -1;
@@ -58,32 +58,32 @@ public sealed class Cave
 
     public float FloorF(int fx, int fz)
     {
-        int i = FI(fx, fz);
-        return i < 0 ? float.NaN : Flo[i];
+        int i = FineIndex(fx, fz);
+        return i < 0 ? float.NaN : Floor[i];
     }
 
     public float RoofF(int fx, int fz)
     {
-        int i = FI(fx, fz);
-        return i < 0 ? float.NaN : Rf[i];
+        int i = FineIndex(fx, fz);
+        return i < 0 ? float.NaN : Roof[i];
     }
 
     public float HillF(int fx, int fz)
     {
-        int i = FI(fx, fz);
-        return i < 0 ? float.NaN : Nt[i];
+        int i = FineIndex(fx, fz);
+        return i < 0 ? float.NaN : Hill[i];
     }
 
     public float DimF(int fx, int fz)
     {
-        int i = FI(fx, fz);
-        return i < 0 ? 0 : Dm[i];
+        int i = FineIndex(fx, fz);
+        return i < 0 ? 0 : Dim[i];
     }
 
     public bool HollowF(int fx, int fz)
     {
-        int i = FI(fx, fz);
-        return i >= 0 && Hol[i];
+        int i = FineIndex(fx, fz);
+        return i >= 0 && Hollow[i];
     }
 
     /// <summary>
@@ -114,12 +114,12 @@ public sealed class Cave
     public CaveNode[] Path = Array.Empty<CaveNode>();
 
     /// <summary>Square status: 0 uncut, 1 open, 2 lidded.</summary>
-    internal byte[] Sq = Array.Empty<byte>();
-    internal float[] Flo = Array.Empty<float>();
-    internal float[] Rf = Array.Empty<float>();
-    internal float[] Nt = Array.Empty<float>();
-    internal float[] Dm = Array.Empty<float>();
-    internal bool[] Hol = Array.Empty<bool>();
+    internal byte[] Squares = Array.Empty<byte>();
+    internal float[] Floor = Array.Empty<float>();
+    internal float[] Roof = Array.Empty<float>();
+    internal float[] Hill = Array.Empty<float>();
+    internal float[] Dim = Array.Empty<float>();
+    internal bool[] Hollow = Array.Empty<bool>();
 }
 
 /// <summary>How caves are dug, what ore and rock they hold, and what spawns in them.</summary>
@@ -209,16 +209,16 @@ public static class CaveRules
     {
         // The first band whose bound exceeds the depth is used, so a depth of exactly 10 falls in
         // the second band. A NaN depth never skips, so it takes the first band.
-        foreach (var (e, w) in OreByDepth)
+        foreach (var (bound, weights) in OreByDepth)
         {
-            if (depth >= e) continue;
+            if (depth >= bound) continue;
             double acc = 0;
             // Example: at depth 5, a pick of 0.6 passes 0.55 and stops at 1.0, giving ore 1. The
             // pick is expected in 0–1. A negative pick returns ore 0 even where its weight is 0.
-            for (int i = 0; i < w.Length; i++) { acc += w[i]; if (pick < acc) return (byte)i; }
+            for (int i = 0; i < weights.Length; i++) { acc += weights[i]; if (pick < acc) return (byte)i; }
             // A pick at or past the row's sum falls back to the last ore with any weight, never to
             // one weighted 0.
-            for (int i = w.Length - 1; i >= 0; i--) if (w[i] > 0) return (byte)i;
+            for (int i = weights.Length - 1; i >= 0; i--) if (weights[i] > 0) return (byte)i;
         }
         // This is reached only for a depth of at least float.MaxValue.
         return 0;

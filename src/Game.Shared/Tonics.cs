@@ -294,20 +294,20 @@ public static class Tonics
             {
                 // Only a better brew of a Strong kind reaches level 2. Long brews stay at level 1
                 // and differ only in seconds.
-                int n = better && k.Strong ? 2 : 1;
+                int level = better && k.Strong ? 2 : 1;
                 float seconds = better ? k.BetterSeconds : k.Seconds;
-                string looks = (better ? (k.Strong ? "Strong " : "Long ") : "") + e.Name;
+                string title = (better ? (k.Strong ? "Strong " : "Long ") : "") + e.Name;
                 // The duration is formatted with Clock, so a 720 s Long Hearth reads "for 12 min".
-                string taste = e.Blurb + (n > 1 ? ", more so" : "") + ", for " + Effects.Clock(seconds);
-                list.Add(new ItemInfo { Id = TonicId(k.Effect, better), Name = looks + " Tonic", Kind = (int)ItemType.Tool,
-                    Blurb = taste + ". Right-click to drink", Effect = k.Effect, EffectSecs = seconds, EffectLevel = n,
+                string blurb = e.Blurb + (level > 1 ? ", more so" : "") + ", for " + Effects.Clock(seconds);
+                list.Add(new ItemInfo { Id = TonicId(k.Effect, better), Name = title + " Tonic", Kind = (int)ItemType.Tool,
+                    Blurb = blurb + ". Right-click to drink", Effect = k.Effect, EffectSecs = seconds, EffectLevel = level,
                     Leaves = Flask, Stack = TonicStack, Boxes = FlaskModel(e.Color, true, false), Color = e.Color });
                 // With BurstShare 0.75, a 30 s Renew gives 22.5, which MathF.Round's default
                 // to-even rule makes 22. Likewise, 20 s gives 15 and 15 s gives 11.
-                float third = MathF.Round(seconds * Effects.BurstShare);
-                list.Add(new ItemInfo { Id = BurstId(k.Effect, better), Name = looks + " Burst", Kind = (int)ItemType.Tool,
-                    Blurb = $"Throw it: everybody within {Effects.SplashRadius:0} m gets {e.Name}{(n > 1 ? " " + Effects.Roman(n) : "")} for up to {Effects.Clock(third)}",
-                    Effect = k.Effect, EffectSecs = third, EffectLevel = n, Bursts = true, Stack = TonicStack,
+                float burstSeconds = MathF.Round(seconds * Effects.BurstShare);
+                list.Add(new ItemInfo { Id = BurstId(k.Effect, better), Name = title + " Burst", Kind = (int)ItemType.Tool,
+                    Blurb = $"Throw it: everybody within {Effects.SplashRadius:0} m gets {e.Name}{(level > 1 ? " " + Effects.Roman(level) : "")} for up to {Effects.Clock(burstSeconds)}",
+                    Effect = k.Effect, EffectSecs = burstSeconds, EffectLevel = level, Bursts = true, Stack = TonicStack,
                     Thrown = BurstThrown, Boxes = FlaskModel(e.Color, true, true), Color = e.Color });
             }
         }
@@ -346,13 +346,13 @@ public static class Tonics
     /// <summary>False while the item goes into a brew, or is the base of a brew the store could still make.</summary>
     public static bool Finished(IReadOnlyDictionary<string, int> store, IReadOnlyList<BrewInfo> brews, string id)
     {
-        bool wanted = false;
-        foreach (var b in brews) if (b.Item == id) { wanted = true; break; }
+        bool brewed = false;
+        foreach (var b in brews) if (b.Item == id) { brewed = true; break; }
         foreach (var b in brews)
         {
             if (b.Parts.ContainsKey(id)) return false;
             if (b.Base != id) continue;
-            if (!wanted) return false;
+            if (!brewed) return false;
             bool all = true;
             foreach (var p in b.Parts.Keys)
                 if (!store.TryGetValue(p, out int n) || n <= 0) { all = false; break; }
