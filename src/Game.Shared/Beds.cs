@@ -55,19 +55,19 @@ public static class Beds
     public static List<ItemBox> Model()
     {
         const uint wood = 0x8A5E38, blanket = 0xE8E0CC, pillow = 0xF6F1E4;
-        const int R = ItemBox.Timber, Sf = ItemBox.Cloth;
+        const int timber = ItemBox.Timber, cloth = ItemBox.Cloth;
         return new()
         {
-            B(0, -0.06f, 0.14f, 0.2f, 0.035f, 0.36f, wood, (int)R),        // support slats
-            B(-0.09f, -0.045f, -0.035f, 0.028f, 0.13f, 0.028f, 0x6E4828, (int)R, 0.5f), // leg
-            B( 0.09f, -0.045f, -0.035f, 0.028f, 0.13f, 0.028f, 0x6E4828, (int)R, 0.5f),
-            B(0,  0.000f,  -0.035f, 0.17f, 0.100f, 0.020f, 0x9A6C42, (int)R),   // headboard
-            B(-0.09f, -0.065f, 0.315f, 0.028f, 0.08f, 0.028f, 0x6E4828, (int)R, 0.5f), // leg
-            B( 0.09f, -0.065f, 0.315f, 0.028f, 0.08f, 0.028f, 0x6E4828, (int)R, 0.5f),
-            B(0, -0.025f, 0.140f, 0.18f, 0.040f, 0.330f, blanket, (int)Sf, 0.5f),    // mattress
-            B(0,  0.005f,  0.020f, 0.13f, 0.030f, 0.070f, pillow, (int)Sf, 0.9f),     // pillow
-            B(0, -0.012f, 0.200f, 0.19f, 0.030f, 0.200f, 0xC8452E, (int)Sf, 0.4f),    // blanket
-            B(0,  0.008f, 0.105f, 0.19f, 0.022f, 0.040f, blanket, (int)Sf, 0.6f),     // blanket, folded back
+            B(0, -0.06f, 0.14f, 0.2f, 0.035f, 0.36f, wood, timber),        // support slats
+            B(-0.09f, -0.045f, -0.035f, 0.028f, 0.13f, 0.028f, 0x6E4828, timber, 0.5f), // leg
+            B( 0.09f, -0.045f, -0.035f, 0.028f, 0.13f, 0.028f, 0x6E4828, timber, 0.5f),
+            B(0,  0.000f,  -0.035f, 0.17f, 0.100f, 0.020f, 0x9A6C42, timber),   // headboard
+            B(-0.09f, -0.065f, 0.315f, 0.028f, 0.08f, 0.028f, 0x6E4828, timber, 0.5f), // leg
+            B( 0.09f, -0.065f, 0.315f, 0.028f, 0.08f, 0.028f, 0x6E4828, timber, 0.5f),
+            B(0, -0.025f, 0.140f, 0.18f, 0.040f, 0.330f, blanket, cloth, 0.5f),    // mattress
+            B(0,  0.005f,  0.020f, 0.13f, 0.030f, 0.070f, pillow, cloth, 0.9f),     // pillow
+            B(0, -0.012f, 0.200f, 0.19f, 0.030f, 0.200f, 0xC8452E, cloth, 0.4f),    // blanket
+            B(0,  0.008f, 0.105f, 0.19f, 0.022f, 0.040f, blanket, cloth, 0.6f),     // blanket, folded back
         };
     }
 

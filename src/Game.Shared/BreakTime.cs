@@ -12,7 +12,7 @@ public static class BreakTime
     {
         // The unsigned compare rejects negative and too-large values in one test. An unknown piece
         // takes 0 s.
-        if ((uint)(int)p >= (uint)Defs.Pieces.Length) return 0;
+        if ((uint)p >= (uint)Defs.Pieces.Length) return 0;
         var d = Defs.Pieces[(int)p];
         float time;
         string tool;

@@ -113,7 +113,7 @@ public static class Defs
         extra ??= Pieces.Select(d => Recipes.BuiltinFor(d.Id)?.Cost()
             .Where(c => c.Key is not ("wood" or "stone"))
             .Select(c => (c.Key, c.Value)).ToArray() ?? []).ToArray();
-        return (uint)(int)p < (uint)extra.Length ? extra[(int)p] : [];
+        return (uint)p < (uint)extra.Length ? extra[(int)p] : [];
     }
 
     /// <summary>1, 2 and 3 for the workbench, the metal and the master workbench; 0 for anything else.</summary>
@@ -145,7 +145,7 @@ public static class Defs
     /// Hit points of a piece that has no material tier (the furniture, machines and fittings), by
     /// its shape. A wall-type shape gets a wooden wall's 400, though Materials never asks for one.
     /// </summary>
-    public static int PieceHp(Piece p) => (uint)(int)p >= (uint)Pieces.Length ? 400 : Pieces[(int)p].Shape switch
+    public static int PieceHp(Piece p) => (uint)p >= (uint)Pieces.Length ? 400 : Pieces[(int)p].Shape switch
     {
         PieceShape.Torch or PieceShape.Wire => 60,
         PieceShape.Frame or PieceShape.Sign or PieceShape.Spout => 100,
@@ -180,7 +180,7 @@ public static class Defs
     /// </summary>
     public static int Boxes(Piece p, int gx, int y2, int gz, int rot, Span<Box> into, bool open)
     {
-        if ((uint)(int)p >= (uint)Pieces.Length) return 0;
+        if ((uint)p >= (uint)Pieces.Length) return 0;
         float[] parts = (open ? Opened : Shut)[(int)Pieces[(int)p].Shape];
         int n = Math.Min(parts.Length / 6, into.Length);
         var at = new Vector3(gx * Cell, y2 * 0.5f, gz * Cell);

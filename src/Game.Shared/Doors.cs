@@ -35,8 +35,7 @@ public static class Doors
     // Whether the style puts glass in the door: Window and Glass.
     public static bool Glazed(Piece p, int style)
     {
-        int s = Of(p, style);
-        return s is Window or Glass;
+        return Of(p, style) is Window or Glass;
     }
 
     // What the style costs: its material at the style's rate, DoubleCost times that for a
@@ -73,7 +72,7 @@ public static class Doors
     {
         string name = Materials.Name(p, mat);
         int s = Of(p, style);
-        if (s == 0) return name;
+        if (s == Plain) return name;
         // The style's word goes before "Double Door" or "Door", wherever it stands in the
         // material's name.
         int d = name.IndexOf("Double Door", StringComparison.Ordinal);

@@ -740,7 +740,7 @@ internal static class ItemModels
     /// </summary>
     public static System.Collections.Generic.List<ItemBox> Campfire()
     {
-        var m = new System.Collections.Generic.List<ItemBox>
+        return new System.Collections.Generic.List<ItemBox>
         {
             Cy(0, -0.07f, 0.12f, 0.26f, 0.020f, 0.260f, 0x3C3836, 0, 0), // char bed
             Rn(0.11f, -0.04f, 0.12f, 0.070f, 0.06f, 0.08f, 0x8E9090, 0.8f),              // stones
@@ -755,7 +755,6 @@ internal static class ItemModels
             Cy(0, 0.115f, 0.12f, 0.060f, 0.09f, 0.06f, 0xFF8A2A, 0.85f, 0), // flame body
             Cy(0, 0.14f, 0.12f, 0.03f, 0.07f, 0.03f, 0xFFE28A, 0.9f, 0),      // flame core
         };
-        return m;
     }
 
     /// <summary>

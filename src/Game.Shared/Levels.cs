@@ -126,7 +126,7 @@ public static class Levels
     /// <summary>
     /// Integer division. Tier 2 gives 25 XP and tier 9 or above gives 60 XP.
     /// </summary>
-    public static int TaskWorth(int tier) => TaskXp + TaskXp * Math.Clamp(tier, 0, 9) / 3;
+    public static int TaskWorth(int tier) => TaskXp + TaskXp * Math.Clamp(tier, 0, TaskDef.Rounds) / 3;
 
     /// <summary>The level a recipe opens at, matched by id then by material prefix.</summary>
     public static int Opening(string id)

@@ -30,8 +30,8 @@ public static class Materials
   public const int Stone = 1;
 
   /// <summary>
-  /// Array order is the tier number. Wood = 0 and Stone = 1, the `mat &lt;= 1` test in Of, the `m
-  /// &gt; 1` test in Name and Next's index + 1 all depend on it. Appending a row extends the
+  /// Array order is the tier number. Wood = 0 and Stone = 1, the `mat &lt;= Stone` test in Of, the
+  /// `m &gt; Stone` test in Name and Next's index + 1 all depend on it. Appending a row extends the
   /// upgrade chain.
   /// </summary>
   public static readonly MaterialDef[] All =
@@ -82,7 +82,7 @@ public static class Materials
   /// <summary>True for a piece whose material can be upgraded at all — one with a
   /// twin on either side of the pair.</summary>
   public static bool Structural(Piece p) =>
-    (uint)(int)p < (uint)Twin.Length && Twin[(int)p] >= 0;
+    (uint)p < (uint)Twin.Length && Twin[(int)p] >= 0;
 
   /// <summary>The piece's wood-or-stone sibling. Null for anything that isn't
   /// structural.</summary>
@@ -103,8 +103,8 @@ public static class Materials
     bool stone = Defs.Pieces[(int)p].StoneLook;
     // Examples: a stone-look piece asked for tier 3 is 3; asked for 0, 1 or an out-of-range 7 it
     // is 1. A wood-look piece is always 0.
-    if (!stone || mat <= 1 || mat >= All.Length)
-      return stone ? 1 : 0;
+    if (!stone || mat <= Stone || mat >= All.Length)
+      return stone ? Stone : Wood;
     return mat;
   }
 
@@ -174,7 +174,7 @@ public static class Materials
     int m = Of(p, mat);
     // The slice keeps the space: "Stone wall" becomes "Tawnite" + " wall". Only stone-look names
     // at tier 2 or higher are renamed.
-    return m > 1 && def.Name.StartsWith("Stone ", StringComparison.Ordinal) ? All[m].Name + def.Name[5..] : def.Name;
+    return m > Stone && def.Name.StartsWith("Stone ", StringComparison.Ordinal) ? All[m].Name + def.Name[5..] : def.Name;
   }
 
   /// <summary>How much of a tier's item a piece is made of: its whole-piece price in
@@ -185,10 +185,10 @@ public static class Materials
     if (scale <= 0.0)
       return 0;
     // The material must be a valid index into All; otherwise this throws.
-    var u = All[material];
+    var tier = All[material];
     // The 1e-6 keeps float error from pushing an exact product up a whole unit. Examples: 6 units
     // of emberglass at 0.5 is 3; 3 units is 1.5, which rounds up to 2.
-    return Math.Max(1, (int)Math.Ceiling(Units(p) * u.PerUnit * scale - 1e-6));
+    return Math.Max(1, (int)Math.Ceiling(Units(p) * tier.PerUnit * scale - 1e-6));
   }
 
   /// <summary>The single next tier of a piece for one use of the hammer
@@ -204,11 +204,11 @@ public static class Materials
     if (Of(p, mat) < 0 || material < 0 || material >= All.Length)
       return null;
     var stone = Defs.Pieces[(int)p].StoneLook;
-    if (material == 0)
+    if (material == Wood)
       // back to a brand-new piece, in the wood look
-      return (stone ? TwinOf(p)!.Value : p, 0, 0);
+      return (stone ? TwinOf(p)!.Value : p, 0, Wood);
     // plain stone keeps style 0; anything past it carries its tier's own number
-    return (stone ? p : TwinOf(p)!.Value, material == 1 ? 0 : material, material);
+    return (stone ? p : TwinOf(p)!.Value, material == Stone ? 0 : material, material);
   }
 
   /// <summary>The hammer cost for one use: the next tier's item and what the piece

@@ -68,12 +68,12 @@ public static class Recipes
     public static RecipeInfo? Shaped(string id, string item, int n, string? station, IReadOnlyList<string> rows, IReadOnlyDictionary<char, string> key)
     {
         // rows.Max below would throw on an empty list, so the row count is checked first.
-        if (rows.Count < 1 || rows.Count > 3) return null;
+        if (rows.Count < 1 || rows.Count > Bench) return null;
         var width = rows.Max(r => r.Length);
         // Rows that are all empty strings give a width of 0 and are refused here.
-        if (width < 1 || width > 3) return null;
+        if (width < 1 || width > Bench) return null;
         // The grid is always 3 by 3, indexed y * 3 + x, whatever the width of the rows.
-        var grid = new string[9];
+        var grid = new string[Bench * Bench];
         Array.Fill(grid, "");
         for (var y = 0; y < rows.Count; y++)
             for (var x = 0; x < rows[y].Length; x++)
@@ -83,10 +83,10 @@ public static class Recipes
                 // 'X' has no entry in Letters, so a layout must have its 'X' replaced before it
                 // gets here, or it comes back null.
                 if (!key.TryGetValue(c, out var part) || string.IsNullOrEmpty(part)) return null;
-                grid[y * 3 + x] = part;
+                grid[y * Bench + x] = part;
             }
         // A layout made only of '.' and ' ' trims to nothing and gives null.
-        if (Trim(grid, 3) is not { } trimmed) return null;
+        if (Trim(grid, Bench) is not { } trimmed) return null;
         // An amount below one is raised to one.
         return new RecipeInfo { Id = id, Item = item, N = Math.Max(1, n), Station = station, W = trimmed.W, H = trimmed.H, Cells = trimmed.Cells.ToList() };
     }
@@ -275,7 +275,7 @@ public static class Recipes
     /// </summary>
     private static RecipeInfo[] Build()
     {
-        var rows = new List<RecipeInfo>
+        var recipes = new List<RecipeInfo>
         {
             R("stick", 2, null, "W"),
             R("workbench", 1, null, "WW", "KK"),
@@ -339,17 +339,17 @@ public static class Recipes
             Shapeless("cooked_big_fish", "cooked_big_fish", 1, "campfire",
                 ("big_fish", 1), ("wood", 1)),
         };
-        rows.AddRange(Gear("tawnite", 'T', "workbench2"));
-        rows.AddRange(Gear("veldrite", 'V', "workbench3"));
-        rows.AddRange(Suit("bark_helmet", "bark_vest", "bark_greaves", 'W', null));
-        rows.AddRange(Suit("stone_helmet", "stone_vest", "stone_greaves", 'S', "workbench"));
-        rows.AddRange(Suit("hide_cap", "hide_coat", "hide_leggings", 'H', "workbench"));
-        rows.AddRange(Suit("wool_cap", "wool_coat", "wool_leggings", 'L', "workbench"));
-        rows.AddRange(Suit("tawnite_helmet", "tawnite_plate", "tawnite_greaves", 'T', "workbench2"));
-        rows.AddRange(Suit("veldrite_helmet", "veldrite_plate", "veldrite_greaves", 'V', "workbench3"));
+        recipes.AddRange(Gear("tawnite", 'T', "workbench2"));
+        recipes.AddRange(Gear("veldrite", 'V', "workbench3"));
+        recipes.AddRange(Suit("bark_helmet", "bark_vest", "bark_greaves", 'W', null));
+        recipes.AddRange(Suit("stone_helmet", "stone_vest", "stone_greaves", 'S', "workbench"));
+        recipes.AddRange(Suit("hide_cap", "hide_coat", "hide_leggings", 'H', "workbench"));
+        recipes.AddRange(Suit("wool_cap", "wool_coat", "wool_leggings", 'L', "workbench"));
+        recipes.AddRange(Suit("tawnite_helmet", "tawnite_plate", "tawnite_greaves", 'T', "workbench2"));
+        recipes.AddRange(Suit("veldrite_helmet", "veldrite_plate", "veldrite_greaves", 'V', "workbench3"));
 
         // A set time wins, cooking takes its own, and everything else is timed by its ingredients.
-        foreach (var r in rows)
+        foreach (var r in recipes)
             r.Secs = Fixed.TryGetValue(r.Id, out var secs) ? secs
                 : r.Station == "campfire" ? CookSecs
                 : TimeFor(r, Array.Exists(Defs.Pieces, p => p.Id == r.Item));
@@ -363,16 +363,16 @@ public static class Recipes
             // This casts the index to Piece, so Defs.Pieces must be in the same order as Piece.
             var recipe = Of(def.Id, layout.N, Defs.StationOf((Piece)i), def.StoneLook ? 'S' : 'W', layout.Rows);
             recipe.Secs = TimeFor(recipe, true);
-            rows.Add(recipe);
+            recipes.Add(recipe);
         }
 
         // Every pair is compared, and a clash stops the type from loading. Two recipes for the
         // same item may share a layout.
-        for (var i = 0; i < rows.Count; i++)
-            for (var j = i + 1; j < rows.Count; j++)
-                if (rows[i].Item != rows[j].Item && Same(rows[i], rows[j]))
-                    throw new InvalidOperationException(rows[i].Id + " and " + rows[j].Id + " are laid out the same way.");
-        return rows.ToArray();
+        for (var i = 0; i < recipes.Count; i++)
+            for (var j = i + 1; j < recipes.Count; j++)
+                if (recipes[i].Item != recipes[j].Item && Same(recipes[i], recipes[j]))
+                    throw new InvalidOperationException(recipes[i].Id + " and " + recipes[j].Id + " are laid out the same way.");
+        return recipes.ToArray();
     }
 
     /// <summary>
