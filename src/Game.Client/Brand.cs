@@ -17,11 +17,11 @@ public static class Brand
 
     public static void Mark(float x, float y, float size, bool shadow = true, bool border = true)
     {
-        void Tri(Vector2 a, Vector2 t, Vector2 v, Color col)
+        void Tri(Vector2 a, Vector2 b, Vector2 c, Color col)
         {
             // Both windings: hills sit over quads whose orientation differs.
-            Raylib.DrawTriangle(a, t, v, col);
-            Raylib.DrawTriangle(a, v, t, col);
+            Raylib.DrawTriangle(a, b, c, col);
+            Raylib.DrawTriangle(a, c, b, col);
         }
         // k maps the 432-unit master onto the requested size: at size 128, k ≈ 0.296, so the sun's
         // radius of 74 becomes about 21.9px.
@@ -49,12 +49,12 @@ public static class Brand
         Tri(P(432, 340), P(0, 432), P(432, 432), Ui.Ink);
         Raylib.DrawRectangleRec(new Rectangle(x + 183 * k, y + 322 * k, 26 * k, 48 * k), Ui.Ink); // trunk
         // tree: three tiers, each a lit left half and a shaded right half
-        foreach (var (a, t, v) in new[] { (74f, 192f, 330f), (102f, 126f, 258f), (130f, 60f, 186f) })
+        foreach (var (left, top, bottom) in new[] { (74f, 192f, 330f), (102f, 126f, 258f), (130f, 60f, 186f) })
         {
-            // Each tier is mirrored around x = 196: the right half ends at 392 - a, so a = 74 ends
-            // at 318.
-            Tri(P(a, v), P(196, t), P(196, v), Ui.Cream);
-            Tri(P(196, v), P(196, t), P(392 - a, v), Shade);
+            // Each tier is mirrored around x = 196: the right half ends at 392 - left, so left = 74
+            // ends at 318.
+            Tri(P(left, bottom), P(196, top), P(196, bottom), Ui.Cream);
+            Tri(P(196, bottom), P(196, top), P(392 - left, bottom), Shade);
         }
         // The width is clamped to at least 1.5px so small sizes keep a visible edge; at 128 it is
         // about 6.5px.

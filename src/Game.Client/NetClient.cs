@@ -53,24 +53,24 @@ public sealed class NetClient : IDisposable
             // sealed under its key and keys the rest of the connection.
             var first = await pipe.Receive(ct);
             if (first == null) { Closed ??= pipe.Reason ?? "The server closed the connection."; return; }
-            var first0 = Wire.Decode(first);
+            var challenge = Wire.Decode(first);
             // A kick ends the attempt with the server's text. A challenge needs all three fields
             // non-empty, or the server is taken to be another version.
-            if (first0 is { T: "kick" } || first0 is not { T: "challenge", Id: { Length: > 0 }, Text: { Length: > 0 }, Name: { Length: > 0 } })
+            if (challenge is { T: "kick" } || challenge is not { T: "challenge", Id: { Length: > 0 }, Text: { Length: > 0 }, Name: { Length: > 0 } })
             {
-                Closed ??= first0 is { T: "kick" } ? first0.Text ?? "The server turned you away." : "That server speaks a different version of the game.";
+                Closed ??= challenge is { T: "kick" } ? challenge.Text ?? "The server turned you away." : "That server speaks a different version of the game.";
                 return;
             }
-            var serverKey = Convert.FromBase64String(first0.Id);
-            var secret = RandomNumberGenerator.GetBytes(32);   // per connection, so a captured login cannot be replayed
+            var serverKey = Convert.FromBase64String(challenge.Id);
+            var secret = RandomNumberGenerator.GetBytes(JoinCheck.SecretSize);   // per connection, so a captured login cannot be replayed
             // The join must be recorded before the login is sent, because the server checks the
             // session as soon as the login arrives.
-            if (await accounts.Join(JoinCheck.Hash(Convert.FromBase64String(first0.Text), secret, serverKey), first0.Name) is { } how)
-            { Closed ??= how; return; }
+            if (await accounts.Join(JoinCheck.Hash(Convert.FromBase64String(challenge.Text), secret, serverKey), challenge.Name) is { } joinError)
+            { Closed ??= joinError; return; }
             string sealed_;
             // Only the holder of the server's private key can recover the secret. A malformed key
             // or a failed encryption is caught below as a version mismatch.
-            using (var serverIs = RSA.Create()) { serverIs.ImportSubjectPublicKeyInfo(serverKey, out _); sealed_ = Convert.ToBase64String(serverIs.Encrypt(secret, RSAEncryptionPadding.OaepSHA256)); }
+            using (var rsa = RSA.Create()) { rsa.ImportSubjectPublicKeyInfo(serverKey, out _); sealed_ = Convert.ToBase64String(rsa.Encrypt(secret, RSAEncryptionPadding.OaepSHA256)); }
             await pipe.Send(Wire.Encode(new NetMsg { T = "login", Name = name, Text = sealed_ }), ct);
 
             // The login itself goes unsealed; sealing starts only with the messages after it.
@@ -83,8 +83,8 @@ public sealed class NetClient : IDisposable
             {
                 try
                 {
-                    await foreach (var box in _out.Reader.ReadAllAsync(ct))
-                        await pipe.Send(seal.Close(box), ct);
+                    await foreach (var message in _out.Reader.ReadAllAsync(ct))
+                        await pipe.Send(seal.Close(message), ct);
                 }
                 catch { }
             });
@@ -95,7 +95,7 @@ public sealed class NetClient : IDisposable
                 if (sealedMsg == null) break;
                 // The buffer is reused and only grows: a 70,000-byte sealed message needs more
                 // than 65,536, so it becomes 70,000.
-                if (sealedMsg.Length - 16 > plain.Length) plain = new byte[sealedMsg.Length];
+                if (sealedMsg.Length - Seal.Extra > plain.Length) plain = new byte[sealedMsg.Length];
                 int got = seal.Open(sealedMsg, plain);
                 // A message that fails to open ends the connection rather than being skipped.
                 if (got < 0) { Closed ??= "The connection to the server was tampered with."; break; }
@@ -158,7 +158,7 @@ public sealed class NetClient : IDisposable
             while (true)
             {
                 // No single frame may exceed 16 MiB.
-                var frame = await Frames.Read(_s, 16 * 1024 * 1024, ct);
+                var frame = await Frames.Read(_s, Frames.MaxFromServer, ct);
                 if (frame is null) return null;
                 // A Close frame's body is the server's reason text.
                 if (frame.Value.Type == Frames.Close) { Reason = Encoding.UTF8.GetString(frame.Value.Payload); return null; }
@@ -181,7 +181,7 @@ public sealed class NetClient : IDisposable
         {
             var p = new WebPipe();
             // This version header lets the server refuse an out-of-date client during the upgrade.
-            p._ws.Options.SetRequestHeader("X-Game-Version", "0.5.0");
+            p._ws.Options.SetRequestHeader("X-Game-Version", GameInfo.Version);
             var ws = (url.StartsWith("https") ? "wss" + url[5..] : "ws" + url[4..]) + "/ws";
             try { await p._ws.ConnectAsync(new Uri(ws), ct); }
             catch (Exception) { p.Dispose(); throw; }      // surface an unreachable or out-of-date server here

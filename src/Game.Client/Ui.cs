@@ -373,7 +373,7 @@ public static class Ui
     /// <summary>
     /// The existing alpha is scaled by a, clamped to 0..1.
     /// </summary>
-    public static Color Fade(Color c, float a) => new((int)c.R, (int)c.G, (int)c.B, (int)(c.A * Math.Clamp(a, 0, 1)));
+    public static Color Fade(Color c, float a) => new(c.R, c.G, c.B, (int)(c.A * Math.Clamp(a, 0, 1)));
 
     // KEY L-CLICK / KEY R-CLICK: an optional key followed by a mouse cap with the named button marked.
     static bool MouseKey(string key, out string before, out bool right)
