@@ -55,7 +55,7 @@ internal static class Program
         // must never start when the launcher has just failed to reach the
         // server; the player needs to know why.
         static volatile string? _noCheck;
-        static int _checking;    // a generation number, so an old check cannot win
+        static int _checkGeneration;    // a generation number, so an old check cannot win
         static Updater _updater = null!;
 
         // News scrolling.
@@ -157,7 +157,7 @@ internal static class Program
 
             // Only the newest check may act. A slow answer for an account that
             // has already been replaced must not decide the launch for it.
-            var turn = Interlocked.Increment(ref _checking);
+            var turn = Interlocked.Increment(ref _checkGeneration);
         var acct = Current;
             if (acct is null)
             {
@@ -176,7 +176,7 @@ internal static class Program
             _ = Task.Run(async () =>
             {
                 var me = await Call(HttpMethod.Get, "/api/me", null, acct.Token);
-                if (turn != Volatile.Read(ref _checking)) return; // superseded
+                if (turn != Volatile.Read(ref _checkGeneration)) return; // superseded
 
                 if (me.Error is null && me.Name is not null)
                 {
@@ -233,9 +233,8 @@ internal static class Program
             {
                 // A JSON null counts as an empty list ("No news yet"). Any failure marks the news
                 // as failed instead.
-                var items = (await Link.Send(_home, HttpMethod.Get, "/api/news"))
+                _news = (await Link.Send(_home, HttpMethod.Get, "/api/news"))
                     .Json<List<NewsItem>>() ?? [];
-                _news = items;
             }
             catch (Exception) { _newsFailed = true; }
 
@@ -310,7 +309,7 @@ internal static class Program
         {
             string? shot = null, auto = null;
             var server = "";
-            bool playAlso = false, directHit = false;
+            bool playAlso = false, jumpIn = false;
             for (int i = 0; i < args.Length; i++)
             {
                 // A flag given last gets "" as its value; the i++ then just ends the loop.
@@ -322,7 +321,7 @@ internal static class Program
                     case "--auto": auto = next; i++; break;     // username:password
                     case "--play": playAlso = true; break;
                     // --jump implies --play.
-                    case "--jump": directHit = playAlso = true; break;
+                    case "--jump": jumpIn = playAlso = true; break;
                 }
             }
 
@@ -418,7 +417,7 @@ internal static class Program
 
                 // --jump joins the most recently played server; --play only
                 // starts the game.
-                var join = directHit ? _recent.FirstOrDefault()?.Address : null;
+                var join = jumpIn ? _recent.FirstOrDefault()?.Address : null;
                 // When a screenshot is asked for, starting is put off until after the capture
                 // below.
                 if (playAlso && settled && _updater.Phase == Phase.Ready && _me is not null && shot is null)
@@ -594,14 +593,12 @@ internal static class Program
 
             // A hero banner across the top of the left column.
             var bannerH = 196 * s;
-            var bx = mainX;
-            var bw = mainW;
-            Banner(bx, bw, bannerH);
-            var tx = bx + 34 * s;
+            Banner(mainX, mainW, bannerH);
+            var tx = mainX + 34 * s;
             var ty = 24 * s;
             // Each word gets its own line, drawn twice: ink offset by 5 as a shadow, then cream on
             // top.
-            foreach (string word in "Untitled Survival".ToUpperInvariant().Split(' ', 2))
+            foreach (string word in GameInfo.Title.ToUpperInvariant().Split(' ', 2))
             {
                 Ui.Text(Ui.Heavy, word, tx + 5 * s, ty + 5 * s, 58 * s, Ui.Ink);
                 Ui.Text(Ui.Heavy, word, tx, ty, 58 * s, Ui.Cream);
@@ -615,12 +612,12 @@ internal static class Program
 
             DrawRail(rail, h);
 
-            var pad = mainX + 34 * s;
-            var btnW = mainW - 68 * s;
-            var yy = bannerH + 26 * s;
-            DrawLaunch(pad, yy, btnW);
+            var contentX = mainX + 34 * s;
+            var contentW = mainW - 68 * s;
+            var launchY = bannerH + 26 * s;
+            DrawLaunch(contentX, launchY, contentW);
                 // The launch button is 72 tall, and 30 more leaves a gap below it.
-                DrawJumpIn(pad, yy + 72 * s + 30 * s, btnW, h);
+                DrawJumpIn(contentX, launchY + 72 * s + 30 * s, contentW, h);
                             DrawSide(w - sideW, sideW, h);
         }
 

@@ -24,7 +24,7 @@ public sealed class Updater(string server, string gameDir, Func<string> session)
     /// Downloads add to done from several threads, so it is read atomically and clamped. For
     /// example, 25 of 100 bytes gives 0.25, and an overshoot of 150 of 100 still shows 1.
     /// </summary>
-    public float Progress => total > 0 ? Math.Clamp((float)Interlocked.Read(ref done) / (float)total, 0, 1) : 0;
+    public float Progress => total > 0 ? Math.Clamp((float)Interlocked.Read(ref done) / total, 0, 1) : 0;
     public string Installed => File.Exists(VersionFile) ? File.ReadAllText(VersionFile).Trim() : "";
     public string GameExe => Path.Combine(gameDir, "Survival.exe");
     string VersionFile => Path.Combine(gameDir, "version.txt");
