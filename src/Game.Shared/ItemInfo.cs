@@ -68,8 +68,9 @@ public sealed class ItemBox
     /// </summary>
     static readonly (string Name, int Id)[] Names =
     {
-        ("plain", Plain), ("rock", Rock), ("crystal", Crystal), ("glow", Glow), ("wood", Boards), ("stone", Blocks),
-        ("metal", Metal), ("cloth", Cloth), ("glass", Glass), ("snow", Snow), ("timber", Timber), ("fur", Fur)
+        ("plain", Plain), ("rock", Rock), ("crystal", Crystal), ("glow", Glow),
+        ("wood", Boards), ("stone", Blocks), ("metal", Metal), ("cloth", Cloth),
+        ("glass", Glass), ("snow", Snow), ("timber", Timber), ("fur", Fur)
     };
 }
 
